@@ -13,6 +13,25 @@ namespace VR_SecurityUser
 		//--- 定数定義 ---
 		private const int DEFAULT_TIMEOUT = 600;						//デフォルト時調整
 
+		//--- データベース・テーブル・カラム名 ---
+		public const string DB_VR700_SETTING	= "VR-700-Setting";			//設定データベース
+		public const string t_PhoneNum			= "t_PhoneNum";
+		public const string t_PhoneGroup_PhoneNum = "t_PhoneGroup_PhoneNum";
+		public const string t_Setting			= "t_Setting";
+		public const string t_Security			= "t_Security";
+		public const string col_PhoneNumCode	= "PhoneNumCode";
+		public const string col_PhoneNum		= "PhoneNum";
+		public const string col_DisplayName		= "DisplayName";
+		public const string col_OperatorID		= "OperatorId";
+		public const string col_Note			= "Note";
+		public const string col_Seq				= "Seq";
+		public const string col_GroupCount		= "GroupCount";
+		public const string col_Section			= "Section";
+		public const string col_KeyName			= "KeyName";
+		public const string col_KeyValue		= "KeyValue";
+		public const string col_ID				= "ID";
+		public const string col_Authentication	= "Authentication";
+
 		/// <summary>
 		/// Transactions are plain T-SQL batches on the shared connection, not SqlTransaction
 		/// objects, so every command that runs between begin and commit joins the transaction
