@@ -194,7 +194,7 @@ namespace VR_SecurityUser
 		}
 
 		/// <summary>
-		/// LORDETRA-700-Setting データベースの指定テーブルに指定値が存在するかどうかを判定します。
+		/// 設定データベースの指定テーブルに指定値が存在するかどうかを判定します。
 		/// </summary>
 		/// <param name="codeVal">入力値</param>
 		/// <param name="codeName">入力値を格納している列の名称</param>
@@ -210,7 +210,7 @@ namespace VR_SecurityUser
 		}
 
 		/// <summary>
-		/// LORDETRA-700-Setting データベースの指定テーブルに指定値が存在するかどうかを判定します。
+		/// 設定データベースの指定テーブルに指定値が存在するかどうかを判定します。
 		/// </summary>
 		/// <param name="codeVal">入力値</param>
 		/// <param name="codeInfo">入力値を格納している列の列情報</param>
@@ -219,7 +219,7 @@ namespace VR_SecurityUser
 			// The code column is both selected and filtered on. ReadCodeValue treats a null result
 			// as not found.
 			string wSql = string.Format(SQL_SELECT_EXISTS_CODE, 
-				                          "LORDETRA-700-Setting", QuoteName(_TableName), 
+				                          CSqlServer.DB_VR700_SETTING, QuoteName(_TableName), 
 																		QuoteName(codeInfo.ColumnName), QuoteName(codeInfo.ColumnName));
 			CSqlServer.stParameter param;
 			param.Type = new DbType[]{codeInfo.Type};
@@ -392,7 +392,7 @@ namespace VR_SecurityUser
 			}
 			
 			string wSql = string.Format(SQL_SELECT_EXISTS_DATA,
-				  																	"LORDETRA-700-Setting", QuoteName(_TableName), 
+				  																	CSqlServer.DB_VR700_SETTING, QuoteName(_TableName), 
 																						QuoteName(codeName), QuoteName(columnName), QuoteName(columnName));
 			CSqlServer.stParameter param;
 			param.Type = new DbType[]{inputKeyCol.Type, inputTextCol.Type};
@@ -464,7 +464,7 @@ namespace VR_SecurityUser
 			}
 
 			string wSql = string.Format(SQL_SELECT_EXISTS_DATA,
-				  																	"LORDETRA-700-Setting", QuoteName(_TableName), 
+				  																	CSqlServer.DB_VR700_SETTING, QuoteName(_TableName), 
 																						QuoteName(codeName), QuoteName(columnName), QuoteName(columnName));
 			CSqlServer.stParameter param;
 			param.Type = new DbType[]{inputKeyCol.Type, inputTextCol.Type};
@@ -541,7 +541,7 @@ namespace VR_SecurityUser
 			}
 
 			string wSql = string.Format(SQL_SELECT_EXISTS_2COLS,
-				  																	"LORDETRA-700-Setting", QuoteName(_TableName), 
+				  																	CSqlServer.DB_VR700_SETTING, QuoteName(_TableName), 
 																						QuoteName(codeName), QuoteName(columnName1), QuoteName(columnName2));
 			CSqlServer.stParameter param;
 			param.Type = new DbType[]{inputKeyCol.Type, inputTextCol1.Type, inputTextCol2.Type};
@@ -709,7 +709,7 @@ namespace VR_SecurityUser
 		}
 
 		/// <summary>
-		/// LORDETRA-700-Setting データベースの指定テーブルから列情報を取得
+		/// 設定データベースの指定テーブルから列情報を取得
 		/// </summary>
 		/// <param name="tableName">情報を取得するスキーマ名</param>
 		/// <param name="columns">情報取得先の列情報配列</param>
@@ -752,7 +752,7 @@ namespace VR_SecurityUser
 		}
 
 		/// <summary>
-		/// LORDETRA-700-Setting データベースの指定テーブルから指定した列情報を取得
+		/// 設定データベースの指定テーブルから指定した列情報を取得
 		/// </summary>
 		/// <param name="columnName">情報を取得する列名</param>
 		/// <param name="columnInfo">情報取得先の列情報のインスタンス</param>
@@ -763,7 +763,7 @@ namespace VR_SecurityUser
 		}
 
 		/// <summary>
-		/// LORDETRA-700-Setting データベースの指定テーブルから指定した列情報を取得
+		/// 設定データベースの指定テーブルから指定した列情報を取得
 		/// </summary>
 		/// <param name="tableName">情報を取得するスキーマ名</param>
 		/// <param name="columns">情報取得先の列情報配列</param>
@@ -821,7 +821,7 @@ namespace VR_SecurityUser
 			// This reuses the code template with selColumn as the selected column and keyColumn as
 			// the filter.
 			string wSql = string.Format(SQL_SELECT_EXISTS_CODE, 
-																	"LORDETRA-700-Setting", QuoteName(tableName), 
+																	CSqlServer.DB_VR700_SETTING, QuoteName(tableName), 
 																	QuoteName(keyColumn), QuoteName(selColumn));
 			CSqlServer.stParameter param;
 			param.Type = new DbType[]{keyColumnInfo.Type};
@@ -868,7 +868,7 @@ namespace VR_SecurityUser
 		{
 			//ユーザーデータ件数を取得
 			string wSql = string.Format(SQL_SELECT_COUNT_USER,
-				                          "LORDETRA-700-Setting", "t_User");
+				                          CSqlServer.DB_VR700_SETTING, "t_User");
 			retValue = null;
 			if(_db.ExecScalar(wSql, ref retValue))
 			{
