@@ -114,7 +114,6 @@ namespace VR_SecurityUser
             if (blRet)
             {
                 MessageBox.Show("成功しました。", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                Program.Password = txtNewPassword1.Text;
             }
             else
             {

@@ -111,9 +111,9 @@ namespace SqlServerStandIn
 
         private static SqliteConnection OpenFile(string file)
         {
-            SqliteConnection conn = new SqliteConnection("Data Source=" + file);
+            // the journal mode is set at each open, so it must be given here
+            SqliteConnection conn = new SqliteConnection("Data Source=" + file + ";Journal Mode=Wal");
             conn.Open();
-            Run(conn, "PRAGMA journal_mode=WAL", null);
             Run(conn, "PRAGMA busy_timeout=10000", null);
             return conn;
         }

@@ -51,3 +51,109 @@ namespace VR_SecurityUser.Tests
     [CollectionDefinition("database")]
     public class DatabaseCollection : ICollectionFixture<DatabaseFixture> { }
 }
+
+namespace VR_SecurityUser.Tests
+{
+    using System.Collections.Generic;
+    using System.Reflection;
+    using System.Windows.Forms;
+
+    /// <summary>
+    /// Runs a form's own handler as a click would, answering each message box that it shows
+    /// (Yes where it asks) and keeping their texts.
+    /// </summary>
+    public static class Ui
+    {
+        public static List<string> Run(object target, string method, params object[] args)
+        {
+            List<string> shown = new List<string>();
+            using (Timer timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += delegate
+                {
+                    foreach (Form form in new List<Form>(Forms()))
+                    {
+                        if (form.GetType().Name == "MessageBoxForm" && form.Visible)
+                        {
+                            shown.Add((string)Field(form, "msgbox_text"));
+                            MessageBoxButtons buttons = (MessageBoxButtons)Field(form, "msgbox_buttons");
+                            form.DialogResult = buttons == MessageBoxButtons.YesNo ? DialogResult.Yes : DialogResult.OK;
+                        }
+                    }
+                };
+                timer.Start();
+                try
+                {
+                    Method(target, method).Invoke(target, args);
+                }
+                finally
+                {
+                    timer.Stop();
+                }
+            }
+            return shown;
+        }
+
+        public static MethodInfo Method(object target, string name)
+        {
+            return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+        }
+
+        public static object Field(object target, string name)
+        {
+            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null) return f.GetValue(target);
+            }
+            return null;
+        }
+
+        private static IEnumerable<Form> Forms()
+        {
+            foreach (Form f in Application.OpenForms) yield return f;
+        }
+    }
+}
+
+namespace VR_SecurityUser.Tests
+{
+    using System.Data;
+
+    public static class Sql
+    {
+        /// <summary>Test data through CSqlServer, with the values as parameters @p01, @p02, ...</summary>
+        public static void Exec(CSqlServer db, string sql, params object[] values)
+        {
+            CSqlServer.stParameter p = new CSqlServer.stParameter();
+            p.Type = new DbType[values.Length];
+            p.Size = new int[values.Length];
+            p.Direction = new ParameterDirection[values.Length];
+            for (int i = 0; i < values.Length; i++)
+            {
+                p.Type[i] = values[i] is short ? DbType.Int16 : values[i] is int ? DbType.Int32
+                          : values[i] is byte[] ? DbType.Binary : DbType.String;
+                p.Direction[i] = ParameterDirection.Input;
+            }
+            p.Value = values;
+            Xunit.Assert.True(values.Length == 0 ? db.ExecNonQuery(sql) : db.ExecNonQuery(sql, p), db.ErrorMessage);
+        }
+
+        public static object Scalar(CSqlServer db, string sql, params object[] values)
+        {
+            CSqlServer.stParameter p = new CSqlServer.stParameter();
+            p.Type = new DbType[values.Length];
+            p.Size = new int[values.Length];
+            p.Direction = new ParameterDirection[values.Length];
+            for (int i = 0; i < values.Length; i++)
+            {
+                p.Type[i] = values[i] is short ? DbType.Int16 : DbType.String;
+                p.Direction[i] = ParameterDirection.Input;
+            }
+            p.Value = values;
+            object result = null;
+            Xunit.Assert.True(values.Length == 0 ? db.ExecScalar(sql, ref result) : db.ExecScalar(sql, p, ref result), db.ErrorMessage);
+            return result;
+        }
+    }
+}
