@@ -66,6 +66,11 @@ namespace VR_SecurityUser.Tests
     {
         public static List<string> Run(object target, string method, params object[] args)
         {
+            return Run(() => Method(target, method).Invoke(target, args));
+        }
+
+        public static List<string> Run(System.Action action)
+        {
             List<string> shown = new List<string>();
             using (Timer timer = new Timer { Interval = 50 })
             {
@@ -84,7 +89,7 @@ namespace VR_SecurityUser.Tests
                 timer.Start();
                 try
                 {
-                    Method(target, method).Invoke(target, args);
+                    action();
                 }
                 finally
                 {
