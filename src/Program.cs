@@ -97,10 +97,47 @@ namespace VR_SecurityUser
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 
+			//ログイン（キャンセルで終了）
 			using (frmLogin login = new frmLogin())
 			{
-				login.ShowDialog();
+				if (login.ShowDialog() != DialogResult.OK)
+				{
+					return;
+				}
 			}
+
+			//設定情報の取得
+			string message = string.Empty;
+			if (!ReadSetting(ref message))
+			{
+				MessageBox.Show(message, "設定情報", MessageBoxButtons.OK, MessageBoxIcon.Error);
+				return;
+			}
+
+			//メインメニュー
+			Application.Run(new frmMainMenu());
+		}
+
+		/// <summary>
+		/// 設定情報（t_Setting）を読み込み、共有情報に設定します。
+		/// </summary>
+		/// <param name="message">失敗時のメッセージ</param>
+		/// <returns>成功:true/失敗:false</returns>
+		private static bool ReadSetting(ref string message)
+		{
+			CSqlServer db = new CSqlServer();
+			if (!db.SqlOpen())
+			{
+				message = db.ErrorMessage;
+				return false;
+			}
+			bool ret = new CSqlTable_Setting(db).ReadSetting();
+			if (!ret)
+			{
+				message = string.Format("設定情報の取得に失敗しました。\n{0}", db.ErrorMessage);
+			}
+			db.SqlClose(true);
+			return ret;
 		}
 
 		#region 共通関数

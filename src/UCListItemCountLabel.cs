@@ -4,18 +4,16 @@ using System.Windows.Forms;
 namespace VR_SecurityUser
 {
 	/// <summary>
-	/// 一覧の件数（選択件数 / 全件数）を表示するコントロール
+	/// 一覧の件数（選択件数 / 全件数）を右寄せで表示するコントロール
 	/// </summary>
 	public class UCListItemCountLabel : UserControl
 	{
 		private int _CheckedItemsCount;
 		private int _AllItemsCount;
-		private Label lblCount;
 
 		public UCListItemCountLabel()
 		{
 			InitializeComponent();
-			ShowCount();
 		}
 
 		#region プロパティ
@@ -24,7 +22,7 @@ namespace VR_SecurityUser
 		/// </summary>
 		public int CheckedItemsCount
 		{
-			set { _CheckedItemsCount = value; ShowCount(); }
+			set { _CheckedItemsCount = value; Invalidate(); }
 		}
 
 		/// <summary>
@@ -32,32 +30,30 @@ namespace VR_SecurityUser
 		/// </summary>
 		public int AllItemsCount
 		{
-			set { _AllItemsCount = value; ShowCount(); }
+			set { _AllItemsCount = value; Invalidate(); }
 		}
 		#endregion
 
-		private void ShowCount()
+		protected override void OnPaint(PaintEventArgs e)
 		{
-			lblCount.Text = string.Format("{0:#,##0} / {1:#,##0}", _CheckedItemsCount, _AllItemsCount);
+			base.OnPaint(e);
+			//高さが文字より低くても切らずに表示する
+			using (StringFormat format = new StringFormat(StringFormatFlags.NoWrap | StringFormatFlags.NoClip))
+			using (Brush brush = new SolidBrush(ForeColor))
+			{
+				format.Alignment = StringAlignment.Far;
+				format.LineAlignment = StringAlignment.Center;
+				e.Graphics.DrawString(string.Format("{0:#,##0} / {1:#,##0}", _CheckedItemsCount, _AllItemsCount),
+					Font, brush, ClientRectangle, format);
+			}
 		}
 
 		private void InitializeComponent()
 		{
-			this.lblCount = new Label();
 			this.SuspendLayout();
-			// 
-			// lblCount
-			// 
-			this.lblCount.Dock = DockStyle.Fill;
-			this.lblCount.Location = new Point(0, 0);
-			this.lblCount.Name = "lblCount";
-			this.lblCount.Size = new Size(92, 12);
-			this.lblCount.TabIndex = 0;
-			this.lblCount.TextAlign = ContentAlignment.MiddleRight;
 			// 
 			// UCListItemCountLabel
 			// 
-			this.Controls.Add(this.lblCount);
 			this.Name = "UCListItemCountLabel";
 			this.Size = new Size(92, 12);
 			this.ResumeLayout(false);
