@@ -127,8 +127,8 @@ namespace VR_SecurityUser.Tests
 
     public static class Sql
     {
-        /// <summary>Test data through CSqlServer, with the values as parameters @p01, @p02, ...</summary>
-        public static void Exec(CSqlServer db, string sql, params object[] values)
+        /// <summary>The values as parameters @p01, @p02, ... of CSqlServer.</summary>
+        private static CSqlServer.stParameter Parameters(object[] values)
         {
             CSqlServer.stParameter p = new CSqlServer.stParameter();
             p.Type = new DbType[values.Length];
@@ -141,23 +141,18 @@ namespace VR_SecurityUser.Tests
                 p.Direction[i] = ParameterDirection.Input;
             }
             p.Value = values;
-            Xunit.Assert.True(values.Length == 0 ? db.ExecNonQuery(sql) : db.ExecNonQuery(sql, p), db.ErrorMessage);
+            return p;
+        }
+
+        public static void Exec(CSqlServer db, string sql, params object[] values)
+        {
+            Xunit.Assert.True(values.Length == 0 ? db.ExecNonQuery(sql) : db.ExecNonQuery(sql, Parameters(values)), db.ErrorMessage);
         }
 
         public static object Scalar(CSqlServer db, string sql, params object[] values)
         {
-            CSqlServer.stParameter p = new CSqlServer.stParameter();
-            p.Type = new DbType[values.Length];
-            p.Size = new int[values.Length];
-            p.Direction = new ParameterDirection[values.Length];
-            for (int i = 0; i < values.Length; i++)
-            {
-                p.Type[i] = values[i] is short ? DbType.Int16 : DbType.String;
-                p.Direction[i] = ParameterDirection.Input;
-            }
-            p.Value = values;
             object result = null;
-            Xunit.Assert.True(values.Length == 0 ? db.ExecScalar(sql, ref result) : db.ExecScalar(sql, p, ref result), db.ErrorMessage);
+            Xunit.Assert.True(values.Length == 0 ? db.ExecScalar(sql, ref result) : db.ExecScalar(sql, Parameters(values), ref result), db.ErrorMessage);
             return result;
         }
     }
