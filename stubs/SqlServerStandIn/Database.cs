@@ -72,14 +72,6 @@ namespace SqlServerStandIn
         {
             return new Session(this, login);
         }
-
-        public bool CheckLogin(string user, string password)
-        {
-            using (Session session = Open(user))
-            {
-                return password != null && password == session.LoginPassword(user);
-            }
-        }
     }
 
     /// <summary>One client's connection to the databases, with its own transaction.</summary>
@@ -105,8 +97,6 @@ namespace SqlServerStandIn
             _login = login;
             _db = OpenFile(database.SettingsFile);
             _master = OpenFile(database.MasterFile);
-            Run(_master, "CREATE TABLE IF NOT EXISTS Logins (Name TEXT PRIMARY KEY COLLATE NOCASE, Password TEXT NOT NULL, AlterAny INTEGER NOT NULL DEFAULT 0)", null);
-            Run(_master, "CREATE TABLE IF NOT EXISTS PasswordHistory (Seq INTEGER PRIMARY KEY AUTOINCREMENT, UserCode TEXT NOT NULL, Password BLOB NOT NULL)", null);
         }
 
         private static SqliteConnection OpenFile(string file)
@@ -140,8 +130,11 @@ namespace SqlServerStandIn
 
         #region Statements
 
+        /// <summary>The server's own tables (logins, password history), then the database script.</summary>
         public void RunScript(string script)
         {
+            Run(_master, "CREATE TABLE Logins (Name TEXT PRIMARY KEY COLLATE NOCASE, Password TEXT NOT NULL, AlterAny INTEGER NOT NULL DEFAULT 0)", null);
+            Run(_master, "CREATE TABLE PasswordHistory (Seq INTEGER PRIMARY KEY AUTOINCREMENT, UserCode TEXT NOT NULL, Password BLOB NOT NULL)", null);
             string text = Regex.Replace(script, @"^\s*(GO|--.*)\s*$", "", RegexOptions.Multiline | IC);
             foreach (string statement in Split(text)) Execute(statement, null);
         }

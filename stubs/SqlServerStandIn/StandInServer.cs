@@ -192,15 +192,17 @@ namespace SqlServerStandIn
             bool integrated = (m[25] & 0x80) != 0;
             string user = LoginString(m, 40, false);
             string password = LoginString(m, 44, true);
-            if (integrated || !_database.CheckLogin(user, password))
+            Session session = _database.Open(user);
+            if (integrated || password != session.LoginPassword(user))
             {
+                session.Dispose();
                 TdsWriter fail = new TdsWriter();
                 Error(fail, 18456, 14, string.Format("Login failed for user '{0}'.", user));
                 fail.Append(Done(TOKEN_DONE, DONE_ERROR, 0));
                 Send(conn, fail);
                 return false;
             }
-            conn.Session = _database.Open(user);
+            conn.Session = session;
             if (packetSize >= 512 && packetSize <= 32767) conn.PacketSize = packetSize;
 
             TdsWriter w = new TdsWriter();
@@ -442,6 +444,39 @@ namespace SqlServerStandIn
         public object TypedValue()
         {
             byte type = Byte();
+            return Value(type, MaxLength(type));
+        }
+
+        /// <summary>
+        /// The rest of a TYPE_INFO after its type byte; returns the maximum length of a variable
+        /// type (0xFFFF for a PLP value).
+        /// </summary>
+        private int MaxLength(byte type)
+        {
+            switch (type)
+            {
+                case 0x26:
+                case 0x68:
+                case 0x6D:
+                case 0x6F:
+                    return Byte();
+                case 0xE7:
+                case 0xEF:
+                case 0xA7:
+                case 0xAF:
+                    int max = UShort();
+                    Bytes(5);
+                    return max;
+                case 0xA5:
+                case 0xAD:
+                    return UShort();
+                default:
+                    return 0;
+            }
+        }
+
+        private object Value(byte type, int max)
+        {
             switch (type)
             {
                 case 0x30: return Byte();
@@ -454,7 +489,6 @@ namespace SqlServerStandIn
                 case 0x68:
                 case 0x6D:
                 case 0x6F:
-                    Byte();
                     int length = Byte();
                     if (length == 0) return DBNull.Value;
                     if (type == 0x6F) return ReadDateTime(length);
@@ -466,14 +500,12 @@ namespace SqlServerStandIn
                 case 0xEF:
                 case 0xA7:
                 case 0xAF:
-                    ushort max = UShort();
-                    Bytes(5);
                     byte[] text = max == 0xFFFF ? Plp() : VarBytes();
                     if (text == null) return DBNull.Value;
                     return type == 0xE7 || type == 0xEF ? Encoding.Unicode.GetString(text) : Encoding.GetEncoding(1252).GetString(text);
                 case 0xA5:
                 case 0xAD:
-                    byte[] bin = UShort() == 0xFFFF ? Plp() : VarBytes();
+                    byte[] bin = max == 0xFFFF ? Plp() : VarBytes();
                     return bin == null ? DBNull.Value : (object)bin;
                 case 0xF3:
                     return TableValue();
@@ -516,18 +548,15 @@ namespace SqlServerStandIn
         private List<object[]> TableValue()
         {
             BVarChar(); BVarChar(); BVarChar();
-            List<byte[]> columns = new List<byte[]>();
+            List<int[]> columns = new List<int[]>();
             ushort count = UShort();
             if (count != 0xFFFF)
             {
                 for (int i = 0; i < count; i++)
                 {
                     Int(); UShort();
-                    int start = Position;
-                    SkipTypeInfo();
-                    byte[] typeInfo = new byte[Position - start];
-                    Buffer.BlockCopy(_m, start, typeInfo, 0, typeInfo.Length);
-                    columns.Add(typeInfo);
+                    byte type = Byte();
+                    columns.Add(new int[] { type, MaxLength(type) });
                     BVarChar();
                 }
             }
@@ -544,30 +573,11 @@ namespace SqlServerStandIn
                 object[] row = new object[columns.Count];
                 for (int i = 0; i < columns.Count; i++)
                 {
-                    // the value is read with its column's TYPE_INFO in front of it
-                    TdsReader value = new TdsReader(Concat(columns[i], _m, Position));
-                    row[i] = value.TypedValue();
-                    Position += value.Position - columns[i].Length;
+                    row[i] = Value((byte)columns[i][0], columns[i][1]);
                 }
                 rows.Add(row);
             }
             return rows;
-        }
-
-        private void SkipTypeInfo()
-        {
-            byte type = Byte();
-            if (type == 0x26 || type == 0x68 || type == 0x6D || type == 0x6F) Byte();
-            else if (type == 0xE7 || type == 0xEF || type == 0xA7 || type == 0xAF) { UShort(); Bytes(5); }
-            else if (type == 0xA5 || type == 0xAD) UShort();
-        }
-
-        private static byte[] Concat(byte[] head, byte[] m, int from)
-        {
-            byte[] b = new byte[head.Length + m.Length - from];
-            Buffer.BlockCopy(head, 0, b, 0, head.Length);
-            Buffer.BlockCopy(m, from, b, head.Length, m.Length - from);
-            return b;
         }
     }
 }
