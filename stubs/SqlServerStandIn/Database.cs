@@ -44,13 +44,14 @@ namespace SqlServerStandIn
     /// </summary>
     internal class Database
     {
-        private readonly string _folder;
-        private readonly string _script;
+        /// <summary>The settings database, the only one with tables; master holds the server's own.</summary>
+        public const string SettingsName = "VR-700-Setting";
 
-        public Database(string folder, string script)
+        private readonly string _folder;
+
+        public Database(string folder)
         {
             _folder = folder;
-            _script = script;
         }
 
         public string SettingsFile { get { return Path.Combine(_folder, "settings.db"); } }
@@ -61,7 +62,7 @@ namespace SqlServerStandIn
         {
             if (File.Exists(SettingsFile)) return;
             Directory.CreateDirectory(_folder);
-            string script = File.ReadAllText(_script);
+            string script = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CreateDatabase.sql"));
             using (Session session = Open(null))
             {
                 session.RunScript(script);
@@ -71,6 +72,17 @@ namespace SqlServerStandIn
         public Session Open(string login)
         {
             return new Session(this, login);
+        }
+
+        /// <summary>Whether a login may name the database as its Initial Catalog.</summary>
+        public static bool Exists(string name)
+        {
+            return IsSettings(name) || string.Equals(name, "master", StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static bool IsSettings(string name)
+        {
+            return string.Equals(name, SettingsName, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -84,6 +96,7 @@ namespace SqlServerStandIn
         private static readonly Regex LOGIN = new Regex(
             @"^(CREATE|ALTER)\s+LOGIN\s+\[((?:[^\]]|\]\])+)\]\s+WITH\s+PASSWORD\s*=\s*N?'((?:[^']|'')*)'(?:\s*,?\s*OLD_PASSWORD\s*=\s*N?'((?:[^']|'')*)')?", IC);
         private static readonly Regex GRANT = new Regex(@"^GRANT\s+ALTER\s+ANY\s+LOGIN\s+TO\s+\[((?:[^\]]|\]\])+)\]", IC);
+        private static readonly Regex PREFIX = new Regex(@"\[([^\]]*)\]\.\.\[?([^\]\s]*)");
         private static readonly Regex IGNORED = new Regex(
             @"^(USE|SET|GRANT|CREATE\s+(DATABASE|TYPE|USER|PROCEDURE)|ALTER\s+ROLE)\b", IC);
 
@@ -227,6 +240,8 @@ namespace SqlServerStandIn
             status = 0;
             Dictionary<string, object> args = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             string procedure = Regex.Match(name, @"\[?([^\[\].]+)\]?\s*$").Groups[1].Value.ToLowerInvariant();
+            Match prefix = PREFIX.Match(name);
+            if (prefix.Success && !Database.IsSettings(prefix.Groups[1].Value)) procedure = null;
             if (procedure == "sp_executesql")
             {
                 for (int i = 2; i < parameters.Count; i++) args[parameters[i].Key] = parameters[i].Value;
@@ -255,7 +270,7 @@ namespace SqlServerStandIn
         /// <summary>-1 when the password is among the user's last PasswordGeneration ones, else 0 and recorded.</summary>
         private int CheckPassword(string userCode, byte[] password)
         {
-            object generation = Scalar(_db, "SELECT KeyValue FROM t_Setting WHERE Section = 'PasswordPolicy' AND KeyName = 'PasswordGeneration'", null);
+            object generation = Scalar(_db, "SELECT KeyValue FROM t_Setting WHERE Section = @s AND KeyName = @k", Args("@s", "PasswordPolicy", "@k", "PasswordGeneration"));
             Dictionary<string, object> args = Args("@u", userCode, "@p", password, "@n", int.Parse(generation.ToString()));
             object found = Scalar(_master, "SELECT COUNT(*) FROM (SELECT Password FROM PasswordHistory WHERE UserCode = @u ORDER BY Seq DESC LIMIT @n) WHERE Password = @p", args);
             if (Convert.ToInt64(found) > 0) return -1;
@@ -388,11 +403,17 @@ namespace SqlServerStandIn
         #region T-SQL
 
         /// <summary>
-        /// [db]..[table] becomes [table], ISNULL IFNULL, N'..' '..', and an ORDER BY that names a
-        /// select-list column takes its position, as SQL Server resolves it.
+        /// [db]..[table] becomes [table] (another database than the settings database is an invalid
+        /// object name), ISNULL IFNULL, N'..' '..', and an ORDER BY that names a select-list column
+        /// takes its position, as SQL Server resolves it.
         /// </summary>
         private static string Translate(string sql)
         {
+            foreach (Match prefix in PREFIX.Matches(sql))
+            {
+                if (!Database.IsSettings(prefix.Groups[1].Value))
+                    throw new SqlError(208, 16, string.Format("Invalid object name '{0}..{1}'.", prefix.Groups[1].Value, prefix.Groups[2].Value));
+            }
             sql = Regex.Replace(sql, @"\[[^\]]*\]\.\.", "");
             sql = Regex.Replace(sql, @"\bISNULL\s*\(", "IFNULL(", IC);
             sql = Regex.Replace(sql, @"(?<![\w'])N'", "'");

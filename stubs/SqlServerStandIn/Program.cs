@@ -9,25 +9,22 @@ namespace SqlServerStandIn
     public static class Program
     {
         /// <summary>
-        /// Options: --port N (default 1433), --data FOLDER (default "data"), --script FILE (the
-        /// database script, default CreateDatabase.sql beside this program).
+        /// Options: --port N (default 1433), --data FOLDER (default "data").
         /// </summary>
         public static int Main(string[] args)
         {
             int port = 1433;
             string data = "data";
-            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CreateDatabase.sql");
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 switch (args[i])
                 {
                     case "--port": port = int.Parse(args[i + 1]); break;
                     case "--data": data = args[i + 1]; break;
-                    case "--script": script = args[i + 1]; break;
                     default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
                 }
             }
-            StandInServer server = new StandInServer(data, script);
+            StandInServer server = new StandInServer(data);
             port = server.Start(port);
             Console.WriteLine("SQL Server stand-in listening on 127.0.0.1:{0}, data in {1}", port, Path.GetFullPath(data));
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);

@@ -14,25 +14,25 @@ namespace SqlServerStandIn
     /// </summary>
     public class StandInServer
     {
-        private const byte PKT_SQLBATCH = 0x01, PKT_RPC = 0x03, PKT_REPLY = 0x04, PKT_ATTENTION = 0x06;
+        private const byte PKT_SQLBATCH = 0x01, PKT_RPC = 0x03, PKT_REPLY = 0x04;
         private const byte PKT_LOGIN7 = 0x10, PKT_PRELOGIN = 0x12;
         private const byte STATUS_EOM = 0x01, STATUS_RESET = 0x08;
         private const byte TOKEN_COLMETADATA = 0x81, TOKEN_ROW = 0xD1, TOKEN_ERROR = 0xAA, TOKEN_LOGINACK = 0xAD;
         private const byte TOKEN_ENVCHANGE = 0xE3, TOKEN_RETURNSTATUS = 0x79;
         private const byte TOKEN_DONE = 0xFD, TOKEN_DONEPROC = 0xFE, TOKEN_DONEINPROC = 0xFF;
-        private const ushort DONE_MORE = 0x01, DONE_ERROR = 0x02, DONE_COUNT = 0x10, DONE_ATTN = 0x20;
+        private const ushort DONE_MORE = 0x01, DONE_ERROR = 0x02, DONE_COUNT = 0x10;
         private static readonly byte[] COLLATION = { 0x09, 0x04, 0xD0, 0x00, 0x34 };
 
         private readonly Database _database;
         private TcpListener _listener;
 
-        public StandInServer(string dataFolder, string scriptPath)
+        public StandInServer(string dataFolder)
         {
-            _database = new Database(dataFolder, scriptPath);
+            _database = new Database(dataFolder);
         }
 
         /// <summary>
-        /// Creates the databases from the script when the data folder holds none, then listens.
+        /// Creates the databases from the script (CreateDatabase.sql beside this program) when the data folder holds none, then listens.
         /// Port 0 takes a free port. Returns the port.
         /// </summary>
         public int Start(int port)
@@ -89,7 +89,6 @@ namespace SqlServerStandIn
                             break;
                         case PKT_SQLBATCH: Send(conn, Batch(conn, message)); break;
                         case PKT_RPC: Send(conn, Rpc(conn, message)); break;
-                        case PKT_ATTENTION: Send(conn, Done(TOKEN_DONE, DONE_ATTN, 0)); break;
                         default: return;
                     }
                 }
@@ -184,7 +183,8 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// LOGIN7 with SQL Server authentication against the stand-in's logins; anything else
-        /// (Windows authentication among it) fails with error 18456 and the connection closes.
+        /// (Windows authentication among it) fails with error 18456, an Initial Catalog that the
+        /// stand-in does not hold with 4060, and the connection closes.
         /// </summary>
         private bool Login(Connection conn, byte[] m)
         {
@@ -192,12 +192,16 @@ namespace SqlServerStandIn
             bool integrated = (m[25] & 0x80) != 0;
             string user = LoginString(m, 40, false);
             string password = LoginString(m, 44, true);
+            string database = LoginString(m, 68, false);
+            if (database.Length == 0) database = Database.SettingsName;
             Session session = _database.Open(user);
-            if (integrated || password != session.LoginPassword(user))
+            bool failed = integrated || password != session.LoginPassword(user);
+            if (failed || !Database.Exists(database))
             {
                 session.Dispose();
                 TdsWriter fail = new TdsWriter();
-                Error(fail, 18456, 14, string.Format("Login failed for user '{0}'.", user));
+                if (failed) Error(fail, 18456, 14, string.Format("Login failed for user '{0}'.", user));
+                else Error(fail, 4060, 11, string.Format("Cannot open database \"{0}\" requested by the login. The login failed.", database));
                 fail.Append(Done(TOKEN_DONE, DONE_ERROR, 0));
                 Send(conn, fail);
                 return false;
@@ -206,7 +210,7 @@ namespace SqlServerStandIn
             if (packetSize >= 512 && packetSize <= 32767) conn.PacketSize = packetSize;
 
             TdsWriter w = new TdsWriter();
-            EnvChange(w, 1, "VR-700-Setting", "master");
+            EnvChange(w, 1, database, "master");
             TdsWriter collation = new TdsWriter();
             collation.Byte(7); collation.Byte((byte)COLLATION.Length); collation.Bytes(COLLATION); collation.Byte(0);
             w.Byte(TOKEN_ENVCHANGE); w.UShort((ushort)collation.Length); w.Append(collation);
@@ -444,68 +448,53 @@ namespace SqlServerStandIn
         public object TypedValue()
         {
             byte type = Byte();
-            return Value(type, MaxLength(type));
+            SkipTypeInfo(type);
+            return Value(type);
         }
 
         /// <summary>
-        /// The rest of a TYPE_INFO after its type byte; returns the maximum length of a variable
-        /// type (0xFFFF for a PLP value).
+        /// The rest of a TYPE_INFO after its type byte, for the types that SqlClient sends for the
+        /// tool's parameters: int and smallint, bit, datetime, nvarchar, binary and varbinary.
         /// </summary>
-        private int MaxLength(byte type)
+        private void SkipTypeInfo(byte type)
         {
             switch (type)
             {
                 case 0x26:
                 case 0x68:
-                case 0x6D:
                 case 0x6F:
-                    return Byte();
+                    Byte();
+                    break;
                 case 0xE7:
-                case 0xEF:
-                case 0xA7:
-                case 0xAF:
-                    int max = UShort();
+                    UShort();
                     Bytes(5);
-                    return max;
+                    break;
                 case 0xA5:
                 case 0xAD:
-                    return UShort();
-                default:
-                    return 0;
+                    UShort();
+                    break;
             }
         }
 
-        private object Value(byte type, int max)
+        private object Value(byte type)
         {
             switch (type)
             {
-                case 0x30: return Byte();
-                case 0x32: return Byte() != 0;
-                case 0x34: return BitConverter.ToInt16(Bytes(2), 0);
-                case 0x38: return Int();
-                case 0x7F: return BitConverter.ToInt64(Bytes(8), 0);
-                case 0x3D: return ReadDateTime(8);
                 case 0x26:
                 case 0x68:
-                case 0x6D:
                 case 0x6F:
                     int length = Byte();
                     if (length == 0) return DBNull.Value;
-                    if (type == 0x6F) return ReadDateTime(length);
+                    if (type == 0x6F) return ReadDateTime();
                     byte[] b = Bytes(length);
                     if (type == 0x68) return b[0] != 0;
-                    if (type == 0x6D) return length == 4 ? (double)BitConverter.ToSingle(b, 0) : BitConverter.ToDouble(b, 0);
-                    return length == 1 ? b[0] : length == 2 ? BitConverter.ToInt16(b, 0) : length == 4 ? BitConverter.ToInt32(b, 0) : (object)BitConverter.ToInt64(b, 0);
+                    return length == 2 ? BitConverter.ToInt16(b, 0) : (object)BitConverter.ToInt32(b, 0);
                 case 0xE7:
-                case 0xEF:
-                case 0xA7:
-                case 0xAF:
-                    byte[] text = max == 0xFFFF ? Plp() : VarBytes();
-                    if (text == null) return DBNull.Value;
-                    return type == 0xE7 || type == 0xEF ? Encoding.Unicode.GetString(text) : Encoding.GetEncoding(1252).GetString(text);
+                    byte[] text = VarBytes();
+                    return text == null ? DBNull.Value : (object)Encoding.Unicode.GetString(text);
                 case 0xA5:
                 case 0xAD:
-                    byte[] bin = max == 0xFFFF ? Plp() : VarBytes();
+                    byte[] bin = VarBytes();
                     return bin == null ? DBNull.Value : (object)bin;
                 case 0xF3:
                     return TableValue();
@@ -514,12 +503,8 @@ namespace SqlServerStandIn
             }
         }
 
-        private DateTime ReadDateTime(int length)
+        private DateTime ReadDateTime()
         {
-            if (length == 4)
-            {
-                return new DateTime(1900, 1, 1).AddDays(UShort()).AddMinutes(UShort());
-            }
             int days = Int();
             uint ticks = (uint)Int();
             return new DateTime(1900, 1, 1).AddDays(days).AddTicks((long)Math.Round(ticks * (double)TimeSpan.TicksPerSecond / 300));
@@ -531,24 +516,11 @@ namespace SqlServerStandIn
             return length == 0xFFFF ? null : Bytes(length);
         }
 
-        private byte[] Plp()
-        {
-            ulong total = BitConverter.ToUInt64(Bytes(8), 0);
-            if (total == ulong.MaxValue) return null;
-            MemoryStream s = new MemoryStream();
-            while (true)
-            {
-                int chunk = Int();
-                if (chunk == 0) return s.ToArray();
-                s.Write(Bytes(chunk), 0, chunk);
-            }
-        }
-
         /// <summary>TVP: type name, column metadata, optional order tokens, then rows.</summary>
         private List<object[]> TableValue()
         {
             BVarChar(); BVarChar(); BVarChar();
-            List<int[]> columns = new List<int[]>();
+            List<byte> columns = new List<byte>();
             ushort count = UShort();
             if (count != 0xFFFF)
             {
@@ -556,7 +528,8 @@ namespace SqlServerStandIn
                 {
                     Int(); UShort();
                     byte type = Byte();
-                    columns.Add(new int[] { type, MaxLength(type) });
+                    SkipTypeInfo(type);
+                    columns.Add(type);
                     BVarChar();
                 }
             }
@@ -573,7 +546,7 @@ namespace SqlServerStandIn
                 object[] row = new object[columns.Count];
                 for (int i = 0; i < columns.Count; i++)
                 {
-                    row[i] = Value((byte)columns[i][0], columns[i][1]);
+                    row[i] = Value(columns[i]);
                 }
                 rows.Add(row);
             }

@@ -19,7 +19,7 @@ namespace VR_SecurityUser.Tests
         public DatabaseFixture()
         {
             _data = Path.Combine(Path.GetTempPath(), "standin-" + Guid.NewGuid().ToString("N"));
-            _server = new StandInServer(_data, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CreateDatabase.sql"));
+            _server = new StandInServer(_data);
             Port = _server.Start(0);
             Program.ServerName = "127.0.0.1," + Port;
             Program.WindowsAuthentication = false;
