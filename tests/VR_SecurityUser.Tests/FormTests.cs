@@ -54,7 +54,7 @@ namespace VR_SecurityUser.Tests
         {
             CSqlServer db = DatabaseFixture.Open();
             Assert.True(new CSqlTable_Setting(db).ReadSetting());
-            Sql.Exec(db, "INSERT INTO [VR-700-Setting]..[t_Logger] ([ID], [LoggerName], [Delete]) VALUES (@p01, N'form rec', 0)", 81);
+            Sql.Exec(db, "INSERT INTO [VR-700-Setting]..[t_Logger] ([ID], [LoggerName], [Delete]) VALUES (@p01, @p02, @p03)", 81, "form rec", 0);
             db.SqlClose(true);
 
             using (frmRegUser form = new frmRegUser(string.Empty))

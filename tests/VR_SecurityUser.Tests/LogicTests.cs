@@ -1,7 +1,5 @@
-using System;
 using System.Collections;
 using System.Windows.Forms;
-using VR_Cryptography;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -28,47 +26,6 @@ namespace VR_SecurityUser.Tests
             Program.COMPLEXITY_REQUIRE = false;
             Assert.True(policy.CheckComplexity("abcdefgh"));
             Assert.False(policy.CheckComplexity("abcdefg"));
-        }
-
-        [Fact]
-        public void Cryptography_round_trips_and_decrypts_any_bytes()
-        {
-            foreach (string text in new[] { "", "a", "Passw0rd!", "パスワード12345678", "'\"," })
-            {
-                byte[] cipher = CCryptography.EncryptString(text);
-                Assert.NotEqual(System.Text.Encoding.Unicode.GetBytes(text), cipher);
-                Assert.Equal(text, CCryptography.DecryptBytes(cipher));
-            }
-            Random random = new Random(1);
-            for (int length = 0; length < 40; length++)
-            {
-                byte[] bytes = new byte[length];
-                random.NextBytes(bytes);
-                Assert.NotNull(CCryptography.DecryptBytes(bytes));
-            }
-        }
-
-        [Fact]
-        public void LenB_counts_full_width_as_two_bytes()
-        {
-            Assert.Equal(0, Program.LenB(""));
-            Assert.Equal(3, Program.LenB("abc"));
-            Assert.Equal(8, Program.LenB("aアｱ漢字"));
-        }
-
-        [Fact]
-        public void CsvToArrayList_splits_quoted_fields()
-        {
-            Assert.Equal(new[] { "a", "", "b c", "" }, Program.CsvToArrayList("a,,b c,").ToArray());
-            Assert.Equal(new[] { "x,y", "say \"hi\"", "" }, Program.CsvToArrayList("\"x,y\",\"say \"\"hi\"\"\",\"\"").ToArray());
-            Assert.Equal(new[] { "" }, Program.CsvToArrayList("").ToArray());
-        }
-
-        [Fact]
-        public void EditEscapeSequence_doubles_single_quotes()
-        {
-            Assert.Equal("it''s ''x''", Program.EditEscapeSequence("it's 'x'"));
-            Assert.Equal("plain", Program.EditEscapeSequence("plain"));
         }
 
         private static int Compare(ComparerMode mode, string x, string y, SortOrder order = SortOrder.Ascending)

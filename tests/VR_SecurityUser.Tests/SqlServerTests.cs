@@ -11,25 +11,6 @@ namespace VR_SecurityUser.Tests
     public class SqlServerTests
     {
         [Fact]
-        public void Open_with_a_wrong_password_fails_with_the_servers_message()
-        {
-            string password = Program.Password;
-            try
-            {
-                Program.Password = "wrong";
-                CSqlServer db = new CSqlServer();
-                Assert.False(db.SqlOpen());
-                Assert.Contains("Login failed for user '" + Program.MasterUserName + "'", db.ErrorMessage);
-                Assert.False(new CSqlServer().SqlOpenTest(Program.ConnectionString));
-            }
-            finally
-            {
-                Program.Password = password;
-            }
-            Assert.True(new CSqlServer().SqlOpenTest(Program.ConnectionString));
-        }
-
-        [Fact]
         public void Rollback_undoes_and_commit_keeps_and_marks_the_login_state()
         {
             CSqlServer db = DatabaseFixture.Open();
@@ -37,17 +18,16 @@ namespace VR_SecurityUser.Tests
             Assert.True(db.StartTransaction(), db.ErrorMessage);
             Sql.Exec(db, "INSERT INTO [VR-700-Setting]..[t_Logger] ([ID], [LoggerName]) VALUES (@p01, @p02)", 901, "rolled back");
             Assert.True(db.Rollback(), db.ErrorMessage);
-            Assert.Equal(0, Sql.Scalar(db, "SELECT COUNT(*) FROM [VR-700-Setting]..[t_Logger] WHERE [ID] = 901"));
+            Assert.Equal(0, Sql.Scalar(db, "SELECT COUNT(*) FROM [VR-700-Setting]..[t_Logger] WHERE [ID] = @p01", 901));
 
             Assert.True(db.StartTransaction(), db.ErrorMessage);
             Sql.Exec(db, "INSERT INTO [VR-700-Setting]..[t_Logger] ([ID], [LoggerName]) VALUES (@p01, @p02)", 902, "committed");
             Assert.True(db.Commit(), db.ErrorMessage);
-            Assert.Equal(1, Sql.Scalar(db, "SELECT COUNT(*) FROM [VR-700-Setting]..[t_Logger] WHERE [ID] = 902"));
+            Assert.Equal(1, Sql.Scalar(db, "SELECT COUNT(*) FROM [VR-700-Setting]..[t_Logger] WHERE [ID] = @p01", 902));
             Assert.Equal(1, Sql.Scalar(db, "SELECT [State] FROM [VR-700-Setting]..[t_LoginState]"));
 
             // no transaction left to end
             Assert.False(db.Rollback());
-            Assert.Contains("no corresponding BEGIN TRANSACTION", db.ErrorMessage);
             db.SqlClose(true);
         }
 

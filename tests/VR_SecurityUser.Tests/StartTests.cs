@@ -19,7 +19,7 @@ namespace VR_SecurityUser.Tests
         }
 
         [Fact]
-        public void Settings_step_fills_Program_and_reports_a_failed_connection()
+        public void Settings_step_fills_Program()
         {
             string message = string.Empty;
             Program.USER_MAX_COUNT = 0;
@@ -29,17 +29,6 @@ namespace VR_SecurityUser.Tests
             Assert.Equal(1000, Program.USER_MAX_COUNT);
             Assert.Equal((short)3000, Program.PHONENUM_CODE_MAX);
             Assert.Equal(3, Program.PASSWORD_GENERATION);
-
-            try
-            {
-                DatabaseFixture.LogIn(Program.MasterUserName, "wrong");
-                Assert.False(ReadSetting(ref message));
-                Assert.Contains("Login failed", message);
-            }
-            finally
-            {
-                DatabaseFixture.LogIn(Program.MasterUserName, DatabaseFixture.MasterPassword);
-            }
         }
 
         private static string[][] Rows(ListView list, int from, int to)

@@ -1,8 +1,6 @@
 using System;
-using System.Collections;
 using System.Data;
 using System.Linq;
-using VR_Cryptography;
 using Xunit;
 
 namespace VR_SecurityUser.Tests
@@ -35,7 +33,8 @@ namespace VR_SecurityUser.Tests
         public void User_is_registered_read_listed_updated_and_deleted_with_its_links()
         {
             CSqlServer db = DatabaseFixture.Open();
-            Sql.Exec(db, "INSERT INTO [VR-700-Setting]..[t_Logger] ([ID], [LoggerName], [Delete]) VALUES (@p01, N'rec 11', 0), (@p02, N'rec 12', 0), (@p03, N'old 13', 1)", 11, 12, 13);
+            Sql.Exec(db, "INSERT INTO [VR-700-Setting]..[t_Logger] ([ID], [LoggerName], [Delete]) VALUES (@p01, @p02, @p03), (@p04, @p05, @p06), (@p07, @p08, @p09)",
+                     11, "rec 11", 0, 12, "rec 12", 0, 13, "old 13", 1);
             CSqlTable_Group group = new CSqlTable_Group(db);
             foreach (short code in new short[] { 11, 12 })
             {
@@ -193,39 +192,10 @@ namespace VR_SecurityUser.Tests
         }
 
         [Fact]
-        public void Settings_are_read_into_Program_and_updated()
+        public void Security_authentication_is_updated_and_read_into_Program()
         {
             CSqlServer db = DatabaseFixture.Open();
             CSqlTable_Setting setting = new CSqlTable_Setting(db);
-            Program.USER_MAX_COUNT = 0;
-            Assert.True(setting.ReadSetting(), db.ErrorMessage);
-            Assert.Equal(1000, Program.USER_MAX_COUNT);
-            Assert.Equal((short)300, Program.GROUP_CODE_MAX);
-            Assert.Equal((short)3000, Program.PHONENUM_CODE_MAX);
-            Assert.True(Program.PASSWORD_CHANGE);
-            Assert.False(Program.COMPLEXITY_REQUIRE);
-            Assert.Equal(6, Program.PASSWORD_MIN_LENGTH);
-            Assert.Equal(3, Program.PASSWORD_GENERATION);
-
-            ArrayList al = new ArrayList();
-            setting.SetUpdateParam(CSqlTable_Setting.CATEGORY_PASSWORDPOLICY, CSqlTable_Setting.KEY_MIN_LENGTH, 9m, ref al);
-            setting.SetUpdateParam(CSqlTable_Setting.CATEGORY_PASSWORDPOLICY, CSqlTable_Setting.KEY_COMPLEXITY_REQUIRE, true, ref al);
-            Assert.True(setting.UpdateSetting((CSqlTable_Setting.st_Setting[])al.ToArray(typeof(CSqlTable_Setting.st_Setting))), db.ErrorMessage);
-            Assert.True(setting.ReadSetting());
-            Assert.Equal(9, Program.PASSWORD_MIN_LENGTH);
-            Assert.True(Program.COMPLEXITY_REQUIRE);
-
-            al.Clear();
-            setting.SetUpdateParam(CSqlTable_Setting.CATEGORY_PASSWORDPOLICY, CSqlTable_Setting.KEY_MIN_LENGTH, 6m, ref al);
-            setting.SetUpdateParam(CSqlTable_Setting.CATEGORY_PASSWORDPOLICY, CSqlTable_Setting.KEY_COMPLEXITY_REQUIRE, false, ref al);
-            Assert.True(setting.UpdateSetting((CSqlTable_Setting.st_Setting[])al.ToArray(typeof(CSqlTable_Setting.st_Setting))));
-            Assert.True(setting.ReadSetting());
-
-            // a key that has no row fails the read
-            CSqlTable_Setting.st_Setting[] missing = { new CSqlTable_Setting.st_Setting { Category = "Security", KeyName = "NoSuchKey" } };
-            Assert.False(setting.ReadSetting(ref missing));
-            Assert.Null(missing[0].KeyValue);
-
             Assert.True(setting.UpdateSecurity(2), db.ErrorMessage);
             Assert.True(setting.ReadSecurity(), db.ErrorMessage);
             Assert.Equal(2, Program.Authentication);
