@@ -204,6 +204,11 @@ namespace VR_SecurityUser
 
         #region Event Handler
 
+        /// <summary>
+        /// 画面ロード
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void frmListGroup_Load(object sender, EventArgs e)
         {
             ucGroupCount.AllItemsCount = CodeCount;
@@ -216,6 +221,11 @@ namespace VR_SecurityUser
             SetListView(0);
         }
 
+        /// <summary>
+        /// リストビュー SelectedIndexChanged
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void lvGroup_SelectedIndexChanged(object sender, EventArgs e)
         {
             btnDelete.Enabled = ((ListView)sender).SelectedItems.Count > 0;
@@ -223,6 +233,11 @@ namespace VR_SecurityUser
             this.AcceptButton = btnUpdate.Enabled ? btnUpdate : btnInsert;
         }
 
+        /// <summary>
+        /// リストビュー DoubleClick
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void lvGroup_DoubleClick(object sender, EventArgs e)
         {
             if (((ListView)sender).SelectedItems.Count > 0)
@@ -231,6 +246,11 @@ namespace VR_SecurityUser
             }
         }
 
+        /// <summary>
+        /// インポートボタン クリック
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnImport_Click(object sender, EventArgs e)
         {
             short groupCode = 0;
@@ -246,6 +266,11 @@ namespace VR_SecurityUser
             }
         }
 
+        /// <summary>
+        /// エクスポートボタン クリック
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnExport_Click(object sender, EventArgs e)
         {
             using (frmCsvExport frmEx = new frmCsvExport("t_PhoneGroup", "電話番号グループ"))
@@ -254,16 +279,31 @@ namespace VR_SecurityUser
             }
         }
 
+        /// <summary>
+        /// 新規ボタン クリック
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnInsert_Click(object sender, EventArgs e)
         {
             ShowRegForm(0);
         }
 
+        /// <summary>
+        /// 修正ボタン クリック
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnUpdate_Click(object sender, EventArgs e)
         {
             ShowRegForm(short.Parse(lvGroup.SelectedItems[0].Text));
         }
 
+        /// <summary>
+        /// 削除ボタン クリック
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnDelete_Click(object sender, EventArgs e)
         {
             if (MessageBox.Show("選択されている電話番号グループを削除します。\nよろしいですか？",
@@ -283,6 +323,10 @@ namespace VR_SecurityUser
 
         #region Windows Form Designer generated code
 
+        /// <summary>
+        /// 使用中のリソースをすべてクリーンアップします。
+        /// </summary>
+        /// <param name="disposing">マネージ リソースが破棄される場合 true、破棄されない場合は false です。</param>
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -292,6 +336,10 @@ namespace VR_SecurityUser
             base.Dispose(disposing);
         }
 
+        /// <summary>
+        /// デザイナ サポートに必要なメソッドです。このメソッドの内容を
+        /// コード エディタで変更しないでください。
+        /// </summary>
         private void InitializeComponent()
         {
             this.lvGroup = new CListView();

@@ -210,6 +210,11 @@ namespace VR_SecurityUser
 
         #region Event Handler
 
+        /// <summary>
+        /// 画面ロード
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void frmListPhoneNum_Load(object sender, EventArgs e)
         {
             ucPhoneNumCount.AllItemsCount = CodeCount;
@@ -223,6 +228,11 @@ namespace VR_SecurityUser
             SetListView(0);
         }
 
+        /// <summary>
+        /// リストビュー SelectedIndexChanged
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void lvPhoneNum_SelectedIndexChanged(object sender, EventArgs e)
         {
             btnDelete.Enabled = ((ListView)sender).SelectedItems.Count > 0;
@@ -230,6 +240,11 @@ namespace VR_SecurityUser
             this.AcceptButton = btnUpdate.Enabled ? btnUpdate : btnInsert;
         }
 
+        /// <summary>
+        /// リストビュー DoubleClick
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void lvPhoneNum_DoubleClick(object sender, EventArgs e)
         {
             if (((ListView)sender).SelectedItems.Count > 0)
@@ -238,6 +253,11 @@ namespace VR_SecurityUser
             }
         }
 
+        /// <summary>
+        /// インポートボタン クリック
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnImport_Click(object sender, EventArgs e)
         {
             short phoneNumCode = 0;
@@ -253,6 +273,11 @@ namespace VR_SecurityUser
             }
         }
 
+        /// <summary>
+        /// エクスポートボタン クリック
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnExport_Click(object sender, EventArgs e)
         {
             using (frmCsvExport frmEx = new frmCsvExport("t_PhoneNum", "電話番号"))
@@ -261,16 +286,31 @@ namespace VR_SecurityUser
             }
         }
 
+        /// <summary>
+        /// 新規ボタン クリック
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnInsert_Click(object sender, EventArgs e)
         {
             ShowRegForm(0);
         }
 
+        /// <summary>
+        /// 修正ボタン クリック
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnUpdate_Click(object sender, EventArgs e)
         {
             ShowRegForm(short.Parse(lvPhoneNum.SelectedItems[0].Text));
         }
 
+        /// <summary>
+        /// 削除ボタン クリック
+        /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnDelete_Click(object sender, EventArgs e)
         {
             if (MessageBox.Show("選択されている電話番号を削除します。\nよろしいですか？",
@@ -290,6 +330,10 @@ namespace VR_SecurityUser
 
         #region Windows Form Designer generated code
 
+        /// <summary>
+        /// 使用中のリソースをすべてクリーンアップします。
+        /// </summary>
+        /// <param name="disposing">マネージ リソースが破棄される場合 true、破棄されない場合は false です。</param>
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -299,6 +343,10 @@ namespace VR_SecurityUser
             base.Dispose(disposing);
         }
 
+        /// <summary>
+        /// デザイナ サポートに必要なメソッドです。このメソッドの内容を
+        /// コード エディタで変更しないでください。
+        /// </summary>
         private void InitializeComponent()
         {
             this.lvPhoneNum = new CListView();

@@ -39,6 +39,8 @@ namespace VR_SecurityUser
         /// <summary>
         /// メニューボタン クリック
         /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnMenu_Click(object sender, EventArgs e)
         {
             Form form;
@@ -72,6 +74,8 @@ namespace VR_SecurityUser
         /// <summary>
         /// 終了ボタン クリック
         /// </summary>
+        /// <param name="sender">object型</param>
+        /// <param name="e">EventArgs型</param>
         private void btnExit_Click(object sender, EventArgs e)
         {
             this.Close();
@@ -81,6 +85,10 @@ namespace VR_SecurityUser
 
         #region Windows Form Designer generated code
 
+        /// <summary>
+        /// 使用中のリソースをすべてクリーンアップします。
+        /// </summary>
+        /// <param name="disposing">マネージ リソースが破棄される場合 true、破棄されない場合は false です。</param>
         protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
@@ -90,6 +98,10 @@ namespace VR_SecurityUser
             base.Dispose(disposing);
         }
 
+        /// <summary>
+        /// デザイナ サポートに必要なメソッドです。このメソッドの内容を
+        /// コード エディタで変更しないでください。
+        /// </summary>
         private void InitializeComponent()
         {
             this.btnUser = new Button();
