@@ -96,7 +96,7 @@ namespace SqlServerStandIn
         private static readonly Regex LOGIN = new Regex(
             @"^(CREATE|ALTER)\s+LOGIN\s+\[((?:[^\]]|\]\])+)\]\s+WITH\s+PASSWORD\s*=\s*N?'((?:[^']|'')*)'(?:\s*,?\s*OLD_PASSWORD\s*=\s*N?'((?:[^']|'')*)')?", IC);
         private static readonly Regex GRANT = new Regex(@"^GRANT\s+ALTER\s+ANY\s+LOGIN\s+TO\s+\[((?:[^\]]|\]\])+)\]", IC);
-        private static readonly Regex PREFIX = new Regex(@"\[([^\]]*)\]\.\.\[?([^\]\s]*)");
+        private static readonly Regex PREFIX = new Regex(@"\[([^\]]*)\]\.\.(?=\[?([^\]\s]*))");
         private static readonly Regex IGNORED = new Regex(
             @"^(USE|SET|GRANT|CREATE\s+(DATABASE|TYPE|USER|PROCEDURE)|ALTER\s+ROLE)\b", IC);
 
@@ -409,12 +409,12 @@ namespace SqlServerStandIn
         /// </summary>
         private static string Translate(string sql)
         {
-            foreach (Match prefix in PREFIX.Matches(sql))
+            sql = PREFIX.Replace(sql, prefix =>
             {
                 if (!Database.IsSettings(prefix.Groups[1].Value))
                     throw new SqlError(208, 16, string.Format("Invalid object name '{0}..{1}'.", prefix.Groups[1].Value, prefix.Groups[2].Value));
-            }
-            sql = Regex.Replace(sql, @"\[[^\]]*\]\.\.", "");
+                return "";
+            });
             sql = Regex.Replace(sql, @"\bISNULL\s*\(", "IFNULL(", IC);
             sql = Regex.Replace(sql, @"(?<![\w'])N'", "'");
             return ResolveOrderBy(sql);

@@ -32,7 +32,8 @@ namespace SqlServerStandIn
         }
 
         /// <summary>
-        /// Creates the databases from the script (CreateDatabase.sql beside this program) when the data folder holds none, then listens.
+        /// Creates the databases from the script (CreateDatabase.sql beside this program) when the
+        /// data folder holds none, then listens.
         /// Port 0 takes a free port. Returns the port.
         /// </summary>
         public int Start(int port)
