@@ -900,6 +900,27 @@ namespace VR_SecurityUser
 		#endregion
 
 		/// <summary>
+		/// 入力パラメータのパラメータ情報を作成します。
+		/// </summary>
+		/// <param name="types">SQL型定義</param>
+		/// <param name="sizes">サイズ</param>
+		/// <param name="values">パラメータの値</param>
+		/// <returns>パラメータ情報</returns>
+		public static stParameter CreateParameter(DbType[] types, int[] sizes, object[] values)
+		{
+			stParameter paramInfo = new stParameter();
+			paramInfo.Count = values.Length;
+			paramInfo.Type = types;
+			paramInfo.Size = sizes;
+			paramInfo.Direction = new ParameterDirection[values.Length];
+			for (int i = 0; i < values.Length; i++){
+				paramInfo.Direction[i] = ParameterDirection.Input;
+			}
+			paramInfo.Value = values;
+			return paramInfo;
+		}
+
+		/// <summary>
 		/// SQL命令時必要なパラメータ情報を収容する構造体
 		/// </summary>
 		public struct stParameter

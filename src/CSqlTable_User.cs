@@ -168,7 +168,7 @@ namespace VR_SecurityUser
 		public bool ReadUser(string userCode, ref st_User userInfo)
 		{
 			string sqlText = string.Format(SQL_SELECT_USER, CSqlServer.DB_VR700_SETTING, "t_User", "UserCode");
-			_db.ParameterInfo = CreateParameter(new DbType[]{ DbType.String }, new int[]{ 20 }, new object[]{ userCode });
+			_db.ParameterInfo = CSqlServer.CreateParameter(new DbType[]{ DbType.String }, new int[]{ 20 }, new object[]{ userCode });
 
 			DataTable retTable = new DataTable();
 			bool ret = _db.ExecFill(sqlText, ref retTable);
@@ -246,7 +246,7 @@ namespace VR_SecurityUser
 			}
 
 			//SQL命令実行
-			return _db.ExecNonQuery(sqlText, CreateParameter(types, sizes, vals));
+			return _db.ExecNonQuery(sqlText, CSqlServer.CreateParameter(types, sizes, vals));
 		}
 
 		/// <summary>
@@ -285,7 +285,7 @@ namespace VR_SecurityUser
 			string sqlText = string.Format(SQL_INSERT_LINK, CSqlServer.DB_VR700_SETTING, tableName, "UserCode", codeName);
 			bool ret = true;
 			for (int i = 0; i < codes.Length && ret; i++){
-				ret = _db.ExecNonQuery(sqlText, CreateParameter(new DbType[]{ DbType.String, codeType },
+				ret = _db.ExecNonQuery(sqlText, CSqlServer.CreateParameter(new DbType[]{ DbType.String, codeType },
 					new int[]{ 20, 0 }, new object[]{ userCode, codes[i] }));
 			}
 			return ret;
@@ -308,7 +308,7 @@ namespace VR_SecurityUser
 		private bool DeleteUserRow(string tableName, string userCode)
 		{
 			string sqlText = string.Format(SQL_DELETE_USER, CSqlServer.DB_VR700_SETTING, tableName, "UserCode");
-			return _db.ExecNonQuery(sqlText, CreateParameter(new DbType[]{ DbType.String }, new int[]{ 20 }, new object[]{ userCode }));
+			return _db.ExecNonQuery(sqlText, CSqlServer.CreateParameter(new DbType[]{ DbType.String }, new int[]{ 20 }, new object[]{ userCode }));
 		}
 		#endregion
 
@@ -329,7 +329,7 @@ namespace VR_SecurityUser
 				"GroupCode",
 				"Selected",
 			});
-			_db.ParameterInfo = CreateParameter(new DbType[]{ DbType.Int16 }, new int[]{ 0 }, new object[]{ groupCode });
+			_db.ParameterInfo = CSqlServer.CreateParameter(new DbType[]{ DbType.Int16 }, new int[]{ 0 }, new object[]{ groupCode });
 
 			return _db.ExecFill(sqlText, ref userList);
 		}
@@ -372,19 +372,6 @@ namespace VR_SecurityUser
 			u.Authority17 = a[16];	u.Authority18 = a[17];	u.Authority19 = a[18];	u.Authority20 = a[19];
 		}
 
-		private static CSqlServer.stParameter CreateParameter(DbType[] types, int[] sizes, object[] values)
-		{
-			CSqlServer.stParameter paramInfo = new CSqlServer.stParameter();
-			paramInfo.Count = values.Length;
-			paramInfo.Type = types;
-			paramInfo.Size = sizes;
-			paramInfo.Direction = new ParameterDirection[values.Length];
-			for (int i = 0; i < values.Length; i++){
-				paramInfo.Direction[i] = ParameterDirection.Input;
-			}
-			paramInfo.Value = values;
-			return paramInfo;
-		}
 		#endregion
 	}
 }

@@ -55,7 +55,7 @@ namespace VR_SecurityUser
 		/// <returns>成功:true/失敗:false</returns>
 		public bool ExecFill(ref DataTable tableInfo)
 		{
-			ParameterInfo = CreateParameter(new object[]{ _TableName });
+			ParameterInfo = CreateParameter(new DbType[]{ DbType.String }, new int[]{ 30 }, new object[]{ _TableName });
 			return ExecFill(FormatSql(SQL_SELECT_TABLE_INFO), ref tableInfo);
 		}
 
@@ -91,7 +91,8 @@ namespace VR_SecurityUser
 			}
 
 			DataTable dt = new DataTable();
-			ParameterInfo = CreateParameter(new object[]{ _TableName, columnName });
+			ParameterInfo = CreateParameter(new DbType[]{ DbType.String, DbType.String }, new int[]{ 30, 30 },
+				new object[]{ _TableName, columnName });
 			bool ret = ExecFill(FormatSql(SQL_SELECT_COLUMN_INFO), ref dt);
 			if (ret && dt.Rows.Count > 0)
 			{
@@ -123,23 +124,6 @@ namespace VR_SecurityUser
 				"Import",
 				"ColumnNo",
 			});
-		}
-
-		private static stParameter CreateParameter(object[] values)
-		{
-			stParameter paramInfo = new stParameter();
-			paramInfo.Count = values.Length;
-			paramInfo.Type = new DbType[values.Length];
-			paramInfo.Size = new int[values.Length];
-			paramInfo.Direction = new ParameterDirection[values.Length];
-			for (int i = 0; i < values.Length; i++)
-			{
-				paramInfo.Type[i] = DbType.String;
-				paramInfo.Size[i] = 30;
-				paramInfo.Direction[i] = ParameterDirection.Input;
-			}
-			paramInfo.Value = values;
-			return paramInfo;
 		}
 	}
 }

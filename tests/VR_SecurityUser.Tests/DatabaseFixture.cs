@@ -130,18 +130,13 @@ namespace VR_SecurityUser.Tests
         /// <summary>The values as parameters @p01, @p02, ... of CSqlServer.</summary>
         private static CSqlServer.stParameter Parameters(object[] values)
         {
-            CSqlServer.stParameter p = new CSqlServer.stParameter();
-            p.Type = new DbType[values.Length];
-            p.Size = new int[values.Length];
-            p.Direction = new ParameterDirection[values.Length];
+            DbType[] types = new DbType[values.Length];
             for (int i = 0; i < values.Length; i++)
             {
-                p.Type[i] = values[i] is short ? DbType.Int16 : values[i] is int ? DbType.Int32
-                          : values[i] is byte[] ? DbType.Binary : DbType.String;
-                p.Direction[i] = ParameterDirection.Input;
+                types[i] = values[i] is short ? DbType.Int16 : values[i] is int ? DbType.Int32
+                         : values[i] is byte[] ? DbType.Binary : DbType.String;
             }
-            p.Value = values;
-            return p;
+            return CSqlServer.CreateParameter(types, new int[values.Length], values);
         }
 
         public static void Exec(CSqlServer db, string sql, params object[] values)
