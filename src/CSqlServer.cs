@@ -537,19 +537,17 @@ namespace VR_SecurityUser
 			_ErrorCode = 0;
 			_ErrorMessage = string.Empty;
 
+			SqlDataAdapter adapter = null;
 			try{
 				//データセット生成
-				SqlDataAdapter adapter = new SqlDataAdapter(SqlText, _conn);
-				// This timeout is set on the adapter's own command. When parameters are present,
-				// that command is replaced by a new one with the default timeout.
+				adapter = new SqlDataAdapter(SqlText, _conn);
 				adapter.SelectCommand.CommandTimeout = _CommandTimeout;	//conn.CommandTimeoutを設定しても反映しなかった
 				//データセットに格納
 				if (_ParamInfo.Count > 0){
 					//パラメータ情報が入っている場合CommandオブジェクトをAdapterに設定
 					SqlCommand cmd = new SqlCommand(SqlText, _conn);
+					cmd.CommandTimeout = _CommandTimeout;
 					CreateSqlCommand(false, ref cmd);
-					// The replaced command was built without _CommandTimeout, so parameterised
-					// fills use the SqlCommand default timeout.
 					adapter.SelectCommand = cmd;
 				}
 				adapter.Fill(SelectList);
@@ -558,8 +556,6 @@ namespace VR_SecurityUser
 					_ErrorCode = ERROR_CODE_NOT_FOUND;
 					_ErrorMessage = ERROR_MSG_NOT_FOUND;
 				}
-				//リソース開放
-				adapter.Dispose();
 			}catch(SqlException ex){
 				//SQLサーバ系のエラー
 				_ErrorCode = ex.ErrorCode;
@@ -570,6 +566,11 @@ namespace VR_SecurityUser
 				_ErrorCode = long.MinValue;
 				_ErrorMessage = ex.Message;
 				retValue = false;
+			}finally{
+				//リソース開放
+				if (adapter != null){
+					adapter.Dispose();
+				}
 			}
 
 			return retValue;
