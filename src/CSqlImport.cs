@@ -218,7 +218,7 @@ namespace VR_SecurityUser
 
 			// By this point CheckPassword has replaced the password cell with its encrypted form,
 			// so the cast to byte[] depends on CheckPassword running earlier. A failing history
-			// reset stops the update without setting msg.
+			// reset stops the update.
 			if( _Mode == RowEditMode.Update )
 			{
 				int userCode = GetColumnIndex( "UserCode" );
@@ -229,6 +229,7 @@ namespace VR_SecurityUser
 					if( policy.ResetPasswordHistory( _CsvData[userCode].ToString(), (byte[])_CsvData[userPass] )
 							!= 0 )
 					{
+						msg = "パスワードの変更に失敗しました。";
 						return false;
 					}
 				}
@@ -310,7 +311,7 @@ namespace VR_SecurityUser
 				if( _Mode == RowEditMode.Insert )
 				{
 					msg = string.Format( "{0}と{1}のどちらかを省略することは出来ません。",
-							_Columns[passColIdx].ColumnNotes, _Columns[ageColIdx].ColumnNotes );
+							GetColumnNotes( "Password" ), GetColumnNotes( "PasswordAgeDays" ) );
 					return false;
 				}
 			}
@@ -461,7 +462,7 @@ namespace VR_SecurityUser
 
 			// グループ名取得
 			colIdx = GetColumnIndex( "GroupName" );
-			if( colIdx < 0 )
+			if( colIdx < 0 || _CsvData[colIdx].ToString() == "*" )
 			{
 				msg = "グループ名は省略できません。";
 				return false;
@@ -588,7 +589,7 @@ namespace VR_SecurityUser
 			if( myMinVal | myMaxVal )
 			{
 				msg = string.Format( "{0}と{1}のどちらかを省略することは出来ません。",
-						_Columns[fromDateColIdx].ColumnNotes, _Columns[toDateColIdx].ColumnNotes );
+						GetColumnNotes( fromColumn ), GetColumnNotes( toColumn ) );
 				return false;
 			}
 
@@ -843,6 +844,23 @@ namespace VR_SecurityUser
 				}
 			}
 			return -1;
+		}
+
+		/// <summary>
+		/// Returns the column's label. A column that is not in the list is read from the column
+		/// information, as ImportInfoResize does.
+		/// </summary>
+		private string GetColumnNotes( string columnName )
+		{
+			int colIdx = GetColumnIndex( columnName );
+			if( colIdx >= 0 )
+			{
+				return _Columns[colIdx].ColumnNotes;
+			}
+			CSqlView_Table.st_TableInfo info = new CSqlView_Table.st_TableInfo();
+			string msg = string.Empty;
+			new CSqlView_Table( _TableName ).GetColumnInfo( columnName, ref info, ref msg );
+			return info.ColumnNotes;
 		}
 
 		/// <summary>

@@ -54,11 +54,6 @@ namespace VR_SecurityUser
         private void frmLogin_Load(object sender, EventArgs e)
         {
 
-            // The stored credentials are cleared before they are copied into the text boxes, so
-            // the user name and password always start empty.
-            VR_SecurityUser.Program.UserName = "";
-            VR_SecurityUser.Program.Password = "";
-
             //Window認証選択
             if (Program.WindowsAuthentication == true)
             {
@@ -74,6 +69,10 @@ namespace VR_SecurityUser
 
             txtUserName.Text = Program.UserName;
             txtPassword.Text = Program.Password;
+            // The stored credentials are cleared once they are in the text boxes; btnLogin_Click
+            // sets them again from the boxes.
+            VR_SecurityUser.Program.UserName = "";
+            VR_SecurityUser.Program.Password = "";
 
             //初回起動
             if (txtServerName.Text.Length == 0)

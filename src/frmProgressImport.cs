@@ -308,7 +308,7 @@ namespace VR_SecurityUser
 
         /// <summary>
         /// Reads the whole file once just to count lines for the progress maximum. A file with only
-        /// a header line gives 0.
+        /// a header line, or an empty file, gives 0.
         /// </summary>
         private bool SetMaxCount()
         {
@@ -317,7 +317,7 @@ namespace VR_SecurityUser
             try
             {
                 num = File.ReadAllLines(this._FileName, Encoding.GetEncoding("Shift_JIS")).Length;
-                if (this._HeaderDisregard)
+                if (this._HeaderDisregard && num > 0)
                 {
                     num--;
                 }

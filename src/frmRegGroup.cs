@@ -299,6 +299,10 @@ namespace VR_SecurityUser
                 }
                 this.Cursor = Cursors.Default;
             }
+            else
+            {
+                db.SqlClose(true);
+            }
         }
 
         private void btnPhoneNumList_Click(object sender, EventArgs e)

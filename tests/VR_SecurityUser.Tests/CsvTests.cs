@@ -91,6 +91,20 @@ namespace VR_SecurityUser.Tests
 
             // the update reset the history to the new password
             Assert.Equal(-1, new CPasswordPolicy().CheckPasswordHistory("imp1", CCryptography.EncryptString("Pass222")));
+
+            // a sheet without EndDate and PasswordAgeDays names the missing one of each pair
+            messages = Import("t_User", Columns("t_User", "UserCode", "StartDate", "Password"), new[] { "imp5,2021/01/01,Pass555", "imp6,*,Pass666" });
+            Assert.Equal("ユーザー有効期間（開始）とユーザー有効期間（終了）のどちらかを省略することは出来ません。", messages[0]);
+            Assert.Equal("パスワードとパスワード有効期限日数のどちらかを省略することは出来ません。", messages[1]);
+
+            // an empty file with its header line skipped counts no lines
+            string file = Path.GetTempFileName();
+            using (frmProgressImport form = new frmProgressImport("t_User", file, true, columns))
+            {
+                Assert.True((bool)Ui.Method(form, "SetMaxCount").Invoke(form, null));
+                Assert.Equal(0, ((ProgressBar)Ui.Field(form, "prbExport")).Maximum);
+            }
+            File.Delete(file);
         }
 
         [Fact]

@@ -23,6 +23,9 @@ namespace VR_SecurityUser.Tests
             {
                 using (frmLogin form = new frmLogin())
                 {
+                    // the stored login is offered in the boxes
+                    Ui.Run(form.Show);
+                    Assert.Equal(Program.MasterUserName, Control<TextBox>(form, "txtUserName").Text);
                     Control<TextBox>(form, "txtServerName").Text = server;
                     Control<RadioButton>(form, "rdoAuthenSql").Checked = true;
                     Control<TextBox>(form, "txtUserName").Text = Program.MasterUserName;
