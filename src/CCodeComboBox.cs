@@ -46,8 +46,8 @@ namespace VR_SecurityUser
 				_Maximum = value;
 
 				// Widths are padded to match the maximum, e.g. 7 shows as "007" below 1000 and
-				// "0007" from 1000 up. Only this setter updates the format; Minimum and
-				// AddUnusedCodes leave it as it is.
+				// "0007" from 1000 up. AddUnusedCodes sets its maximum through here too; Minimum
+				// leaves the format as it is.
 				if(_Maximum < 1000) { ADD_TEXT_FORMAT = "{0:D3}"; }
 				else { ADD_TEXT_FORMAT = "{0:D4}"; }
 			}
@@ -70,10 +70,9 @@ namespace VR_SecurityUser
 		/// <param name="max">コードの最大値</param>
 		public void AddUnusedCodes(ListView lvList, short min, short max)
 		{
-			// The fields are assigned directly, bypassing the Maximum setter, so the display
-			// format is not recomputed here.
+			// The maximum goes through its setter, so the display format follows it.
 			_Minimum = min;
-			_Maximum = max;
+			Maximum = max;
 
 			//登録済み（ソート済み）コード
 			SortUsedCodes(lvList);

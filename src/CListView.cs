@@ -89,6 +89,10 @@ namespace VR_SecurityUser
 		/// <param name="selected">アイテムの選択の有無</param>
 		public void EndListRead(bool selected)
 		{
+			// Reinstalling the sorter re-sorts the rows read in unsorted, so the top row and the
+			// colours are taken after this.
+			ListViewItemSorter = _ItemComparer;
+
 			if(!selected)
 			{
 				//先頭行を選択状態として描画
@@ -97,10 +101,6 @@ namespace VR_SecurityUser
 					Items[0].Selected = true;
 				}
 			}
-
-			// Reinstalling the sorter re-sorts the rows read in unsorted, so colours are applied
-			// after this.
-			ListViewItemSorter = _ItemComparer;
 
 			if(Items.Count > 0)
 			{
@@ -175,6 +175,8 @@ namespace VR_SecurityUser
 		/// <param name="e">ヘッダのイベントハンドラ</param>
 		protected override void OnColumnClick(ColumnClickEventArgs e)
 		{
+			base.OnColumnClick(e);
+
 			//ソーターが未確定ならソートしない
 			if(_ItemComparer == null)
 			{

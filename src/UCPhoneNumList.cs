@@ -310,9 +310,9 @@ namespace VR_SecurityUser
 				// ■件数がない
 				if (cnt == null)
 				{
-					// A null scalar means no row came back. The list stays empty and the DB is not
-					// closed on this path.
+					// A null scalar means no row came back. The list stays empty.
 					MessageBox.Show(string.Format("{0} 件数が存在しません。", "電話番号"), this.FindForm().Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+					db.SqlClose(true);
 					return false ;
 				}
 				// SQL Server COUNT returns int, so the unbox holds. The total counts every row of
@@ -323,6 +323,7 @@ namespace VR_SecurityUser
 			else
 			{
 				MessageBox.Show(string.Format("{1} 件数チェックに失敗しました。\n{0}", db.ErrorMessage, "電話番号"), this.FindForm().Text, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				db.SqlClose(true);
 				return false;
 			}
 

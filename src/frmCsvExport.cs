@@ -52,7 +52,7 @@ namespace VR_SecurityUser
             using (SaveFileDialog dlg = new SaveFileDialog())
             {
                 dlg.Title = "エクスポートファイルの保存先指定";
-                dlg.InitialDirectory = Environment.SpecialFolder.Personal.ToString();
+                dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 dlg.FileName = string.Format("{0}一覧{1}", this._TableNameDisp, ".csv");
                 dlg.Filter = string.Format("すべてのﾌｧｲﾙ (*.*)|*.*|ﾃｷｽﾄﾌｧｲﾙ (*{0})|*{0}", ".csv");
                 dlg.FilterIndex = 2;

@@ -155,12 +155,13 @@ namespace VR_SecurityUser
 
             if (msg.Length > 0)
             {
+                this.btnImport.Enabled = false;
                 MessageBox.Show(msg, this.Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
 
             // Import is enabled only after a preview has loaded at least one row. A failed read
-            // returns before this and leaves Import as it was.
+            // disables it above.
             this.btnImport.Enabled = (this.lvPreview.Items.Count > 0);
         }
 
@@ -201,7 +202,7 @@ namespace VR_SecurityUser
             using (OpenFileDialog dlg = new OpenFileDialog())
             {
                 dlg.Title = "インポートファイルの選択";
-                dlg.InitialDirectory = Environment.SpecialFolder.Personal.ToString();
+                dlg.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                 dlg.FileName = string.Format("{0}一覧{1}", this._TableNameDisp, ".csv");
                 dlg.Filter = string.Format("すべてのﾌｧｲﾙ (*.*)|*.*|ﾃｷｽﾄﾌｧｲﾙ (*{0})|*{0}", ".csv");
                 dlg.FilterIndex = 2;
