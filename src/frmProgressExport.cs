@@ -261,7 +261,7 @@ namespace VR_SecurityUser
             if (flag && !this._Cancel)
             {
                 this.InvokeIfRequired(new DelegateSetMaximumProgress(this.SetMaximumProgress), (int)count);
-                this.InvokeIfRequired(new DelegateSetPreogressStyle(this.SetProgressStyle), ProgressBarStyle.Continuous);
+                this.InvokeIfRequired(new DelegateSetProgressStyle(this.SetProgressStyle), ProgressBarStyle.Continuous);
                 flag = this.WriteFile(dt);
             }
             this.InvokeIfRequired(new DelegateThreadFinish(this.ThreadMainFinish), flag && !this._Cancel);
@@ -292,7 +292,7 @@ namespace VR_SecurityUser
 
         private delegate void DelegateSetMaximumProgress(int maxValue);
 
-        private delegate void DelegateSetPreogressStyle(ProgressBarStyle style);
+        private delegate void DelegateSetProgressStyle(ProgressBarStyle style);
 
         private delegate void DelegateThreadFinish(bool result);
     }

@@ -94,13 +94,12 @@ namespace VR_SecurityUser
             this.prbExport.PerformStep();
             this.lblVal.Text = string.Format("{0:#,##0}", this.prbExport.Value);
             this.lvLog.BeginUpdate();
-            ListViewItem item = new ListViewItem();
-            int num = this.prbExport.Value;
+            int lineNumber = this.prbExport.Value;
             if (this._HeaderDisregard)
             {
-                num++;
+                lineNumber++;
             }
-            item = this.lvLog.Items.Add(num.ToString("#,##0"));
+            ListViewItem item = this.lvLog.Items.Add(lineNumber.ToString("#,##0"));
             item.SubItems.Add(message);
             if (!result)
             {
@@ -113,7 +112,7 @@ namespace VR_SecurityUser
             if ((this.prbExport.Value % 10) == 0)
             {
                 this.Refresh();
-                Thread.Sleep(0x19);
+                Thread.Sleep(25);
             }
         }
 
@@ -131,7 +130,7 @@ namespace VR_SecurityUser
             base.SuspendLayout();
             this.lblSlash.AutoSize = true;
             this.lblSlash.BackColor = Color.Transparent;
-            this.lblSlash.Location = new Point(0xe4, 20);
+            this.lblSlash.Location = new Point(228, 20);
             this.lblSlash.Name = "lblSlash";
             this.lblSlash.Size = new Size(11, 12);
             this.lblSlash.TabIndex = 5;
@@ -139,26 +138,26 @@ namespace VR_SecurityUser
             this.lblMax.BackColor = Color.Transparent;
             this.lblMax.Location = new Point(240, 20);
             this.lblMax.Name = "lblMax";
-            this.lblMax.Size = new Size(0x26, 12);
+            this.lblMax.Size = new Size(38, 12);
             this.lblMax.TabIndex = 4;
             this.lblMax.Text = "12,345";
             this.lblMax.TextAlign = ContentAlignment.TopRight;
             this.lblVal.BackColor = Color.Transparent;
-            this.lblVal.Location = new Point(0xbc, 20);
+            this.lblVal.Location = new Point(188, 20);
             this.lblVal.Name = "lblVal";
-            this.lblVal.Size = new Size(0x26, 12);
+            this.lblVal.Size = new Size(38, 12);
             this.lblVal.TabIndex = 3;
             this.lblVal.Text = "12,345";
-            this.btnCancel.Location = new Point(0xc4, 0x40);
+            this.btnCancel.Location = new Point(196, 64);
             this.btnCancel.Name = "btnCancel";
-            this.btnCancel.Size = new Size(0x4f, 0x17);
+            this.btnCancel.Size = new Size(79, 23);
             this.btnCancel.TabIndex = 0;
             this.btnCancel.Text = "中止";
             this.btnCancel.UseVisualStyleBackColor = true;
             this.btnCancel.Click += new EventHandler(this.btnCancel_Click);
             this.prbExport.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.prbExport.ForeColor = Color.SkyBlue;
-            this.prbExport.Location = new Point(0x10, 0x10);
+            this.prbExport.Location = new Point(16, 16);
             this.prbExport.Name = "prbExport";
             this.prbExport.Size = new Size(440, 20);
             this.prbExport.Step = 1;
@@ -168,7 +167,7 @@ namespace VR_SecurityUser
             this.lvLog.Columns.AddRange(new ColumnHeader[] { this.colLine, this.colMessage });
             this.lvLog.FullRowSelect = true;
             this.lvLog.HeaderStyle = ColumnHeaderStyle.Nonclickable;
-            this.lvLog.Location = new Point(0x10, 0x70);
+            this.lvLog.Location = new Point(16, 112);
             this.lvLog.MultiSelect = false;
             this.lvLog.Name = "lvLog";
             this.lvLog.ShowGroups = false;
@@ -178,18 +177,18 @@ namespace VR_SecurityUser
             this.lvLog.UseCompatibleStateImageBehavior = false;
             this.lvLog.View = View.Details;
             this.colLine.Text = "行";
-            this.colLine.Width = 0x22;
+            this.colLine.Width = 34;
             this.colMessage.Text = "状態";
-            this.colMessage.Width = 0x182;
-            this.btnClose.Location = new Point(0xc4, 0x58);
+            this.colMessage.Width = 386;
+            this.btnClose.Location = new Point(196, 88);
             this.btnClose.Name = "btnClose";
-            this.btnClose.Size = new Size(0x4f, 0x17);
+            this.btnClose.Size = new Size(79, 23);
             this.btnClose.TabIndex = 1;
             this.btnClose.Text = "閉じる";
             this.btnClose.UseVisualStyleBackColor = true;
             base.AutoScaleDimensions = new SizeF(6f, 12f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x1d7, 410);
+            base.ClientSize = new Size(471, 410);
             base.Controls.Add(this.btnClose);
             base.Controls.Add(this.lvLog);
             base.Controls.Add(this.lblSlash);
@@ -210,10 +209,9 @@ namespace VR_SecurityUser
         /// </summary>
         private bool LoopReadFile()
         {
-            bool flag2;
             try
             {
-                ArrayList list = new ArrayList();
+                ArrayList userCodes = new ArrayList();
                 using (StreamReader reader = new StreamReader(this._FileName, Encoding.GetEncoding("Shift_JIS")))
                 {
                     // Skips the header here, matching the count that SetMaxCount lowered by one.
@@ -223,16 +221,15 @@ namespace VR_SecurityUser
                     }
                     while (reader.Peek() >= 0)
                     {
-                        bool flag = true;
-                        string str = string.Empty;
-                        string str2 = reader.ReadLine();
-                        ArrayList values = Program.CsvToArrayList(str2);
+                        bool result = true;
+                        string message = string.Empty;
+                        ArrayList values = Program.CsvToArrayList(reader.ReadLine());
                         // Extra values beyond the column list are allowed; only a short row is
                         // rejected.
                         if (this._Columns.Length > values.Count)
                         {
-                            str = string.Format("項目数が不足しています。({0})", values.Count);
-                            flag = false;
+                            message = string.Format("項目数が不足しています。({0})", values.Count);
+                            result = false;
                         }
                         else
                         {
@@ -242,38 +239,38 @@ namespace VR_SecurityUser
                             if (this._TableName == "t_User")
                             {
                                 values[0] = values[0].ToString().Trim();
-                                if (list.IndexOf(values[0]) < 0)
+                                if (userCodes.IndexOf(values[0]) < 0)
                                 {
-                                    list.Add(values[0]);
+                                    userCodes.Add(values[0]);
                                 }
                                 else
                                 {
-                                    flag = false;
-                                    str = string.Format("ファイル内に同一ユーザーIDがあったためスキップします。({0})", values[0]);
+                                    result = false;
+                                    message = string.Format("ファイル内に同一ユーザーIDがあったためスキップします。({0})", values[0]);
                                 }
                             }
                             // Built even for a rejected line, but CheckCode and ExecInUp only run
-                            // while the flag is still true, so the first failure's message is
+                            // while the result is still true, so the first failure's message is
                             // kept.
                             CSqlImport import = new CSqlImport(this._db, this._TableName, this._Columns, values);
-                            if (flag)
+                            if (result)
                             {
-                                flag = import.CheckCode(ref str);
+                                result = import.CheckCode(ref message);
                             }
-                            if (flag)
+                            if (result)
                             {
-                                flag = import.ExecInUp(ref str);
+                                result = import.ExecInUp(ref message);
                             }
                         }
                         // The cancel check follows this call, so the line that was in progress
                         // when cancel was pressed is still logged.
                         if (base.InvokeRequired)
                         {
-                            base.Invoke(new DelegateIncrementProgress(this.IncrementProgress), new object[] { flag, str });
+                            base.Invoke(new DelegateIncrementProgress(this.IncrementProgress), new object[] { result, message });
                         }
                         else
                         {
-                            this.IncrementProgress(flag, str);
+                            this.IncrementProgress(result, message);
                         }
                         if (this._Cancel)
                         {
@@ -281,7 +278,7 @@ namespace VR_SecurityUser
                         }
                     }
                 }
-                flag2 = true;
+                return true;
             }
             catch (Exception exception)
             {
@@ -291,9 +288,8 @@ namespace VR_SecurityUser
                 {
                     base.Invoke(new DelegateMessageBox(this.ShowMessageBox), new object[] { exception.Message, MessageBoxButtons.OK, MessageBoxIcon.Exclamation });
                 }
-                flag2 = false;
+                return false;
             }
-            return flag2;
         }
 
         private void SetMaximumProgress(int maxValue)
@@ -312,19 +308,19 @@ namespace VR_SecurityUser
         /// </summary>
         private bool SetMaxCount()
         {
-            bool flag = true;
-            int num = 0;
+            bool result = true;
+            int lineCount = 0;
             try
             {
-                num = File.ReadAllLines(this._FileName, Encoding.GetEncoding("Shift_JIS")).Length;
-                if (this._HeaderDisregard && num > 0)
+                lineCount = File.ReadAllLines(this._FileName, Encoding.GetEncoding("Shift_JIS")).Length;
+                if (this._HeaderDisregard && lineCount > 0)
                 {
-                    num--;
+                    lineCount--;
                 }
             }
             catch (Exception exception)
             {
-                flag = false;
+                result = false;
                 if (base.InvokeRequired)
                 {
                     base.Invoke(new DelegateMessageBox(this.ShowMessageBox), new object[] { exception.Message, MessageBoxButtons.OK, MessageBoxIcon.Exclamation });
@@ -335,22 +331,22 @@ namespace VR_SecurityUser
                 }
             }
             // A cancel pressed during counting stops the import before any row is written.
-            if (flag && this._Cancel)
+            if (result && this._Cancel)
             {
-                flag = false;
+                result = false;
             }
-            if (flag)
+            if (result)
             {
                 if (base.InvokeRequired)
                 {
-                    base.Invoke(new DelegateSetMaximumProgress(this.SetMaximumProgress), new object[] { num });
+                    base.Invoke(new DelegateSetMaximumProgress(this.SetMaximumProgress), new object[] { lineCount });
                 }
                 else
                 {
-                    this.SetMaximumProgress(num);
+                    this.SetMaximumProgress(lineCount);
                 }
             }
-            return flag;
+            return result;
         }
 
         private void SetProgressStyle(ProgressBarStyle style)
@@ -375,30 +371,30 @@ namespace VR_SecurityUser
         /// </summary>
         private void ThreadMain()
         {
-            bool flag = this._db.StartTransaction();
-            if (flag)
+            bool result = this._db.StartTransaction();
+            if (result)
             {
-                flag = this.SetMaxCount();
+                result = this.SetMaxCount();
             }
-            if (flag)
+            if (result)
             {
                 if (base.InvokeRequired)
                 {
-                    base.Invoke(new DelegateSetPreogressStyle(this.SetProgressStyle), new object[] { ProgressBarStyle.Continuous });
+                    base.Invoke(new DelegateSetProgressStyle(this.SetProgressStyle), new object[] { ProgressBarStyle.Continuous });
                 }
                 else
                 {
                     this.SetProgressStyle(ProgressBarStyle.Continuous);
                 }
-                flag = this.LoopReadFile();
+                result = this.LoopReadFile();
             }
             if (base.InvokeRequired)
             {
-                base.Invoke(new DelegateThreadFinish(this.ThreadMainFinish), new object[] { flag });
+                base.Invoke(new DelegateThreadFinish(this.ThreadMainFinish), new object[] { result });
             }
             else
             {
-                this.ThreadMainFinish(flag);
+                this.ThreadMainFinish(result);
             }
         }
 
@@ -443,7 +439,7 @@ namespace VR_SecurityUser
 
         private delegate void DelegateSetMaximumProgress(int maxValue);
 
-        private delegate void DelegateSetPreogressStyle(ProgressBarStyle style);
+        private delegate void DelegateSetProgressStyle(ProgressBarStyle style);
 
         private delegate void DelegateThreadFinish(bool result);
     }
