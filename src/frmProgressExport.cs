@@ -82,7 +82,7 @@ namespace VR_SecurityUser
             base.SuspendLayout();
             this.lblSlash.AutoSize = true;
             this.lblSlash.BackColor = Color.Transparent;
-            this.lblSlash.Location = new Point(0xe4, 20);
+            this.lblSlash.Location = new Point(228, 20);
             this.lblSlash.Name = "lblSlash";
             this.lblSlash.Size = new Size(11, 12);
             this.lblSlash.TabIndex = 5;
@@ -90,39 +90,39 @@ namespace VR_SecurityUser
             this.lblMax.BackColor = Color.Transparent;
             this.lblMax.Location = new Point(240, 20);
             this.lblMax.Name = "lblMax";
-            this.lblMax.Size = new Size(0x26, 12);
+            this.lblMax.Size = new Size(38, 12);
             this.lblMax.TabIndex = 4;
             this.lblMax.Text = "12,345";
             this.lblMax.TextAlign = ContentAlignment.TopRight;
             this.lblVal.BackColor = Color.Transparent;
-            this.lblVal.Location = new Point(0xbc, 20);
+            this.lblVal.Location = new Point(188, 20);
             this.lblVal.Name = "lblVal";
-            this.lblVal.Size = new Size(0x26, 12);
+            this.lblVal.Size = new Size(38, 12);
             this.lblVal.TabIndex = 3;
             this.lblVal.Text = "12,345";
-            this.btnCancel.Location = new Point(0xc4, 0x40);
+            this.btnCancel.Location = new Point(196, 64);
             this.btnCancel.Name = "btnCancel";
-            this.btnCancel.Size = new Size(0x4f, 0x17);
+            this.btnCancel.Size = new Size(79, 23);
             this.btnCancel.TabIndex = 0;
             this.btnCancel.Text = "中止";
             this.btnCancel.UseVisualStyleBackColor = true;
             this.btnCancel.Click += new EventHandler(this.btnCancel_Click);
             this.prbExport.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Right;
             this.prbExport.ForeColor = Color.SkyBlue;
-            this.prbExport.Location = new Point(0x10, 0x10);
+            this.prbExport.Location = new Point(16, 16);
             this.prbExport.Name = "prbExport";
             this.prbExport.Size = new Size(440, 20);
             this.prbExport.Step = 1;
             this.prbExport.TabIndex = 2;
-            this.btnClose.Location = new Point(0xc4, 0x58);
+            this.btnClose.Location = new Point(196, 88);
             this.btnClose.Name = "btnClose";
-            this.btnClose.Size = new Size(0x4f, 0x17);
+            this.btnClose.Size = new Size(79, 23);
             this.btnClose.TabIndex = 1;
             this.btnClose.Text = "閉じる";
             this.btnClose.UseVisualStyleBackColor = true;
             base.AutoScaleDimensions = new SizeF(6f, 12f);
             base.AutoScaleMode = AutoScaleMode.Font;
-            base.ClientSize = new Size(0x1d7, 0x68);
+            base.ClientSize = new Size(471, 104);
             base.Controls.Add(this.btnClose);
             base.Controls.Add(this.lblSlash);
             base.Controls.Add(this.lblMax);
@@ -242,13 +242,13 @@ namespace VR_SecurityUser
         private void ThreadMain()
         {
             CSqlExport db = new CSqlExport(this._TableName, this._ColNames);
-            bool flag = db.SqlOpen();
+            bool result = db.SqlOpen();
             object count = null;
             DataTable dt = new DataTable();
-            if (flag)
+            if (result)
             {
-                flag = db.GetCount(ref count) && db.GetSelect(ref dt);
-                if (!flag)
+                result = db.GetCount(ref count) && db.GetSelect(ref dt);
+                if (!result)
                 {
                     this.InvokeIfRequired(new DelegateMessageBox(this.ShowMessageBox), db.ErrorMessage, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
@@ -258,13 +258,13 @@ namespace VR_SecurityUser
             {
                 this.InvokeIfRequired(new DelegateMessageBox(this.ShowMessageBox), string.Format("データベースの接続に失敗しました。\n{0}", db.ErrorMessage), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
-            if (flag && !this._Cancel)
+            if (result && !this._Cancel)
             {
                 this.InvokeIfRequired(new DelegateSetMaximumProgress(this.SetMaximumProgress), (int)count);
                 this.InvokeIfRequired(new DelegateSetProgressStyle(this.SetProgressStyle), ProgressBarStyle.Continuous);
-                flag = this.WriteFile(dt);
+                result = this.WriteFile(dt);
             }
-            this.InvokeIfRequired(new DelegateThreadFinish(this.ThreadMainFinish), flag && !this._Cancel);
+            this.InvokeIfRequired(new DelegateThreadFinish(this.ThreadMainFinish), result && !this._Cancel);
         }
 
         private void ThreadMainFinish(bool result)
