@@ -54,8 +54,8 @@ namespace VR_SecurityUser
                 return false;
             }
             // Parsing is safe only after DuplicationCode has accepted the combo text as a code.
-            short num = short.Parse(this.cboGroupCode.Text);
-            if (!check.DuplicationData(this.txtGroupName, "GroupName", "GroupCode", num))
+            short groupCode = short.Parse(this.cboGroupCode.Text);
+            if (!check.DuplicationData(this.txtGroupName, "GroupName", "GroupCode", groupCode))
             {
                 return false;
             }
@@ -103,22 +103,22 @@ namespace VR_SecurityUser
             }
             if (result)
             {
-                short[] numArray = new short[this.ucPhoneNumList.lvPhoneNum.Items.Count];
-                for (int i = 0; i < numArray.Length; i++)
+                short[] phoneNumCodes = new short[this.ucPhoneNumList.lvPhoneNum.Items.Count];
+                for (int i = 0; i < phoneNumCodes.Length; i++)
                 {
-                    numArray[i] = short.Parse(this.ucPhoneNumList.lvPhoneNum.Items[i].Text);
+                    phoneNumCodes[i] = short.Parse(this.ucPhoneNumList.lvPhoneNum.Items[i].Text);
                 }
-                result = group.RegistGroupPhoneNum(numArray, groupInfo.GroupCode);
+                result = group.RegistGroupPhoneNum(phoneNumCodes, groupInfo.GroupCode);
             }
             if (result)
             {
-                string[] strArray = new string[this.ucUserList.lvSelect.CheckedItems.Count];
+                string[] userCodes = new string[this.ucUserList.lvSelect.CheckedItems.Count];
                 for (int j = 0; j < this.ucUserList.lvSelect.CheckedItems.Count; j++)
                 {
                     // The user ID is read from the second column of each checked row.
-                    strArray[j] = this.ucUserList.lvSelect.CheckedItems[j].SubItems[1].Text;
+                    userCodes[j] = this.ucUserList.lvSelect.CheckedItems[j].SubItems[1].Text;
                 }
-                result = group.RegistUserGroup(strArray, groupInfo.GroupCode);
+                result = group.RegistUserGroup(userCodes, groupInfo.GroupCode);
             }
             if (result)
             {
@@ -138,17 +138,17 @@ namespace VR_SecurityUser
                 return true;
             }
             CSqlTable_Group group = new CSqlTable_Group(db);
-            CSqlTable_Group.st_Group group2 = new CSqlTable_Group.st_Group();
-            bool flag = group.ReadGroup(this._GroupCode, ref group2);
-            if (!flag)
+            CSqlTable_Group.st_Group groupInfo = new CSqlTable_Group.st_Group();
+            bool result = group.ReadGroup(this._GroupCode, ref groupInfo);
+            if (!result)
             {
                 MessageBox.Show(string.Format("グループ情報の検索に失敗しました。\n{0}", db.ErrorMessage), this.Text, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             else
             {
-                this.txtGroupName.Text = group2.GroupName;
+                this.txtGroupName.Text = groupInfo.GroupName;
             }
-            return flag;
+            return result;
         }
 
         private void InitControls()
@@ -180,83 +180,83 @@ namespace VR_SecurityUser
             this.gbBasic.Controls.Add(this.lblGroupName);
             this.gbBasic.Location = new Point(12, 12);
             this.gbBasic.Name = "gbBasic";
-            this.gbBasic.Size = new Size(0x124, 0x58);
+            this.gbBasic.Size = new Size(292, 88);
             this.gbBasic.TabIndex = 0;
             this.gbBasic.TabStop = false;
             this.gbBasic.Text = "基本情報";
             this.cboGroupCode.FormattingEnabled = true;
-            this.cboGroupCode.Location = new Point(0x58, 0x18);
+            this.cboGroupCode.Location = new Point(88, 24);
             this.cboGroupCode.MaxDropDownItems = 30;
             this.cboGroupCode.Maximum = 300;
             this.cboGroupCode.Minimum = 1;
             this.cboGroupCode.Name = "cboGroupCode";
-            this.cboGroupCode.Size = new Size(0x34, 20);
+            this.cboGroupCode.Size = new Size(52, 20);
             this.cboGroupCode.TabIndex = 1;
-            this.txtGroupName.Font = new Font("ＭＳ ゴシック", 9f, FontStyle.Regular, GraphicsUnit.Point, 0x80);
+            this.txtGroupName.Font = new Font("ＭＳ ゴシック", 9f, FontStyle.Regular, GraphicsUnit.Point, 128);
             this.txtGroupName.ImeMode = ImeMode.Off;
-            this.txtGroupName.Location = new Point(0x58, 0x34);
+            this.txtGroupName.Location = new Point(88, 52);
             this.txtGroupName.MaxLength = 30;
             this.txtGroupName.Name = "txtGroupName";
-            this.txtGroupName.Size = new Size(0xba, 0x13);
+            this.txtGroupName.Size = new Size(186, 19);
             this.txtGroupName.TabIndex = 3;
             this.txtGroupName.Text = "123456789012345678901234567890";
             this.lblGroupCode.AutoSize = true;
-            this.lblGroupCode.Location = new Point(0x10, 0x1c);
+            this.lblGroupCode.Location = new Point(16, 28);
             this.lblGroupCode.Name = "lblGroupCode";
-            this.lblGroupCode.Size = new Size(0x36, 12);
+            this.lblGroupCode.Size = new Size(54, 12);
             this.lblGroupCode.TabIndex = 0;
             this.lblGroupCode.Text = "グループID";
             this.lblGroupName.AutoSize = true;
-            this.lblGroupName.Location = new Point(0x10, 0x38);
+            this.lblGroupName.Location = new Point(16, 56);
             this.lblGroupName.Name = "lblGroupName";
-            this.lblGroupName.Size = new Size(0x37, 12);
+            this.lblGroupName.Size = new Size(55, 12);
             this.lblGroupName.TabIndex = 2;
             this.lblGroupName.Text = "グループ名";
             this.btnOk.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
-            this.btnOk.Location = new Point(670, 0x1bc);
+            this.btnOk.Location = new Point(670, 444);
             this.btnOk.Name = "btnOk";
-            this.btnOk.Size = new Size(0x5b, 0x17);
+            this.btnOk.Size = new Size(91, 23);
             this.btnOk.TabIndex = 3;
             this.btnOk.Text = "OK";
             this.btnOk.UseVisualStyleBackColor = true;
             this.btnOk.Click += new EventHandler(this.btnOk_Click);
             this.btnCancel.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
             this.btnCancel.DialogResult = DialogResult.Cancel;
-            this.btnCancel.Location = new Point(0x30e, 0x1bc);
+            this.btnCancel.Location = new Point(782, 444);
             this.btnCancel.Name = "btnCancel";
-            this.btnCancel.Size = new Size(0x5b, 0x17);
+            this.btnCancel.Size = new Size(91, 23);
             this.btnCancel.TabIndex = 4;
             this.btnCancel.Text = "キャンセル";
             this.btnCancel.UseVisualStyleBackColor = true;
             this.ucUserList.ImeMode = ImeMode.Disable;
-            this.ucUserList.Location = new Point(12, 0x6c);
-            this.ucUserList.MinimumSize = new Size(0x11c, 300);
+            this.ucUserList.Location = new Point(12, 108);
+            this.ucUserList.MinimumSize = new Size(284, 300);
             this.ucUserList.Mode = VR_SecurityUser.UCSelectList.ListMode.User;
             this.ucUserList.Name = "ucUserList";
             this.ucUserList.ShowPhoneNumButton = false;
-            this.ucUserList.Size = new Size(0x124, 0x144);
+            this.ucUserList.Size = new Size(292, 324);
             this.ucUserList.TabIndex = 1;
             this.ucPhoneNumList.AllItemsCount = 0;
             this.ucPhoneNumList.CountLabelVisible = true;
             this.ucPhoneNumList.ImeMode = ImeMode.Disable;
-            this.ucPhoneNumList.Location = new Point(0x10, 0x10);
+            this.ucPhoneNumList.Location = new Point(16, 16);
             this.ucPhoneNumList.MinimumSize = new Size(300, 200);
             this.ucPhoneNumList.Name = "ucPhoneNumList";
             this.ucPhoneNumList.NoteComboVisible = false;
             this.ucPhoneNumList.PhoneNums = new ListViewItem[0];
-            this.ucPhoneNumList.Size = new Size(0x20c, 0x184);
+            this.ucPhoneNumList.Size = new Size(524, 388);
             this.ucPhoneNumList.TabIndex = 1;
             this.gbPhoneNumList.Controls.Add(this.btnPhoneNumList);
             this.gbPhoneNumList.Controls.Add(this.ucPhoneNumList);
-            this.gbPhoneNumList.Location = new Point(0x13c, 12);
+            this.gbPhoneNumList.Location = new Point(316, 12);
             this.gbPhoneNumList.Name = "gbPhoneNumList";
-            this.gbPhoneNumList.Size = new Size(0x22c, 0x1a4);
+            this.gbPhoneNumList.Size = new Size(556, 420);
             this.gbPhoneNumList.TabIndex = 2;
             this.gbPhoneNumList.TabStop = false;
             this.gbPhoneNumList.Text = "所属電話番号";
-            this.btnPhoneNumList.Location = new Point(0x10, 0x14);
+            this.btnPhoneNumList.Location = new Point(16, 20);
             this.btnPhoneNumList.Name = "btnPhoneNumList";
-            this.btnPhoneNumList.Size = new Size(0x4b, 0x17);
+            this.btnPhoneNumList.Size = new Size(75, 23);
             this.btnPhoneNumList.TabIndex = 0;
             this.btnPhoneNumList.Text = "設定";
             this.btnPhoneNumList.UseVisualStyleBackColor = true;
@@ -265,7 +265,7 @@ namespace VR_SecurityUser
             base.AutoScaleDimensions = new SizeF(6f, 12f);
             base.AutoScaleMode = AutoScaleMode.Font;
             base.CancelButton = this.btnCancel;
-            base.ClientSize = new Size(0x378, 0x1e1);
+            base.ClientSize = new Size(888, 481);
             base.Controls.Add(this.gbPhoneNumList);
             base.Controls.Add(this.ucUserList);
             base.Controls.Add(this.gbBasic);
@@ -323,10 +323,10 @@ namespace VR_SecurityUser
             this.InitControls();
             // In insert mode the user list is read with a code one above the maximum, so no
             // existing group is matched.
-            short num = this._GroupCode;
+            short userGroupCode = this._GroupCode;
             if (this._GroupCode == 0)
             {
-                num = (short)(Program.GROUP_CODE_MAX + 1);
+                userGroupCode = (short)(Program.GROUP_CODE_MAX + 1);
             }
             CSqlServer db = new CSqlServer();
             if (!db.SqlOpen())
@@ -339,7 +339,7 @@ namespace VR_SecurityUser
                 bool success = this.GetGroupInfo(ref db);
                 if (success)
                 {
-                    success = this.ucUserList.ReadUser(ref db, num);
+                    success = this.ucUserList.ReadUser(ref db, userGroupCode);
                 }
                 // The connection is closed before the phone numbers are read, since that read
                 // takes no db argument.
