@@ -135,9 +135,9 @@ namespace VR_SecurityUser
 			{
 				return true;
 			}
-			CSqlTable_User cSqlTable_User = new CSqlTable_User(db);
+			CSqlTable_User sqlUser = new CSqlTable_User(db);
 			CSqlTable_User.st_User userInfo = default(CSqlTable_User.st_User);
-			if (!cSqlTable_User.ReadUser(_UserCode, ref userInfo))
+			if (!sqlUser.ReadUser(_UserCode, ref userInfo))
 			{
 				MessageBox.Show(string.Format("ユーザー情報の検索に失敗しました。\n{0}", db.ErrorMessage), Text, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				return false;
@@ -175,7 +175,6 @@ namespace VR_SecurityUser
 		private bool CheckRegistration(ref CSqlServer db)
 		{
 			CDataCheck dataCheck = new CDataCheck(db, _Mode, "t_User");
-			string empty = string.Empty;
 			if (!dataCheck.DuplicationCode(txtUserCode, "UserCode", ref _Mode))
 			{
 				return false;
@@ -214,23 +213,23 @@ namespace VR_SecurityUser
 				txtPassword2.SelectAll();
 				return false;
 			}
-			CPasswordPolicy cPasswordPolicy = new CPasswordPolicy();
-			if (!cPasswordPolicy.CheckComplexity(txtPassword1.Text))
+			CPasswordPolicy policy = new CPasswordPolicy();
+			if (!policy.CheckComplexity(txtPassword1.Text))
 			{
-				System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder("パスワードポリシーを満たしていません。\n設定するパスワードは次の要件を満たす必要があります。");
+				System.Text.StringBuilder message = new System.Text.StringBuilder("パスワードポリシーを満たしていません。\n設定するパスワードは次の要件を満たす必要があります。");
 				if (Program.PASSWORD_MIN_LENGTH > 1)
 				{
-					stringBuilder.AppendFormat("\n・{0}文字以上であること", Program.PASSWORD_MIN_LENGTH);
+					message.AppendFormat("\n・{0}文字以上であること", Program.PASSWORD_MIN_LENGTH);
 				}
 				if (Program.COMPLEXITY_REQUIRE)
 				{
-					stringBuilder.Append("\n・次の4つのカテゴリのうち3つ以上のカテゴリの文字を含むこと");
-					stringBuilder.Append("\n　　大文字(A～Z)");
-					stringBuilder.Append("\n　　小文字(a～z)");
-					stringBuilder.Append("\n　　数字(0～9)");
-					stringBuilder.Append("\n　　感嘆符(!)、ドル記号($)などの英数字以外の文字");
+					message.Append("\n・次の4つのカテゴリのうち3つ以上のカテゴリの文字を含むこと");
+					message.Append("\n　　大文字(A～Z)");
+					message.Append("\n　　小文字(a～z)");
+					message.Append("\n　　数字(0～9)");
+					message.Append("\n　　感嘆符(!)、ドル記号($)などの英数字以外の文字");
 				}
-				MessageBox.Show(stringBuilder.ToString(), Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+				MessageBox.Show(message.ToString(), Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				txtPassword1.Focus();
 				txtPassword1.SelectAll();
 				return false;
@@ -252,7 +251,7 @@ namespace VR_SecurityUser
 			{
 				if (!txtPassword1.Text.Equals(_Password) || !txtPassword2.Text.Equals(_Password))
 				{
-					if (cPasswordPolicy.ResetPasswordHistory(_UserCode, CCryptography.EncryptString(txtPassword1.Text)) != 0)
+					if (policy.ResetPasswordHistory(_UserCode, CCryptography.EncryptString(txtPassword1.Text)) != 0)
 					{
 						MessageBox.Show("パスワードの変更に失敗しました。", Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 						return false;
@@ -276,31 +275,31 @@ namespace VR_SecurityUser
 		{
 			CSqlTable_User.st_User userInfo = default(CSqlTable_User.st_User);
 			SetRegistValue(ref userInfo);
-			CSqlTable_User cSqlTable_User = new CSqlTable_User(db);
-			bool flag = db.StartTransaction();
-			if (flag)
+			CSqlTable_User sqlUser = new CSqlTable_User(db);
+			bool result = db.StartTransaction();
+			if (result)
 			{
-				flag = cSqlTable_User.RegistUser(_Mode, userInfo);
+				result = sqlUser.RegistUser(_Mode, userInfo);
 			}
-			if (flag)
+			if (result)
 			{
-				int[] array = new int[ucLoggerList.lvSelect.CheckedItems.Count];
+				int[] loggerCodes = new int[ucLoggerList.lvSelect.CheckedItems.Count];
 				for (int i = 0; i < ucLoggerList.lvSelect.CheckedItems.Count; i++)
 				{
-					array[i] = int.Parse(ucLoggerList.lvSelect.CheckedItems[i].SubItems[1].Text);
+					loggerCodes[i] = int.Parse(ucLoggerList.lvSelect.CheckedItems[i].SubItems[1].Text);
 				}
-				flag = cSqlTable_User.RegistUserLogger(array, userInfo.UserCode);
+				result = sqlUser.RegistUserLogger(loggerCodes, userInfo.UserCode);
 			}
-			if (flag)
+			if (result)
 			{
-				short[] array2 = new short[ucGroupList.lvSelect.CheckedItems.Count];
+				short[] groupCodes = new short[ucGroupList.lvSelect.CheckedItems.Count];
 				for (int j = 0; j < ucGroupList.lvSelect.CheckedItems.Count; j++)
 				{
-					array2[j] = short.Parse(ucGroupList.lvSelect.CheckedItems[j].SubItems[1].Text);
+					groupCodes[j] = short.Parse(ucGroupList.lvSelect.CheckedItems[j].SubItems[1].Text);
 				}
-				flag = cSqlTable_User.RegistUserGroup(array2, userInfo.UserCode);
+				result = sqlUser.RegistUserGroup(groupCodes, userInfo.UserCode);
 			}
-			if (flag)
+			if (result)
 			{
 				db.Commit();
 			}
@@ -309,7 +308,7 @@ namespace VR_SecurityUser
 				MessageBox.Show(string.Format("ユーザー情報の登録に失敗しました。\n{0}", db.ErrorMessage), Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
 				db.Rollback();
 			}
-			return flag;
+			return result;
 		}
 
 		private void SetRegistValue(ref CSqlTable_User.st_User userInfo)
@@ -373,26 +372,26 @@ namespace VR_SecurityUser
 		{
 			Cursor = Cursors.WaitCursor;
 			InitControls();
-			CSqlServer cSqlServer = new CSqlServer();
-			if (!cSqlServer.SqlOpen())
+			CSqlServer db = new CSqlServer();
+			if (!db.SqlOpen())
 			{
-				MessageBox.Show(cSqlServer.ErrorMessage, Text, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(db.ErrorMessage, Text, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 				Close();
 			}
 			else
 			{
 				string password = string.Empty;
-				bool flag = GetUserInfo(ref cSqlServer, ref password);
-				if (flag)
+				bool result = GetUserInfo(ref db, ref password);
+				if (result)
 				{
-					flag = ucLoggerList.ReadUserLogger(ref cSqlServer, _UserCode);
+					result = ucLoggerList.ReadUserLogger(ref db, _UserCode);
 				}
-				if (flag)
+				if (result)
 				{
-					flag = ucGroupList.ReadUserPhoneGroup(ref cSqlServer, _UserCode);
+					result = ucGroupList.ReadUserPhoneGroup(ref db, _UserCode);
 				}
-				cSqlServer.SqlClose(true);
-				if (!flag)
+				db.SqlClose(true);
+				if (!result)
 				{
 					Close();
 				}
@@ -410,22 +409,22 @@ namespace VR_SecurityUser
 		{
 			txtUserCode.Text = txtUserCode.Text.Trim();
 			btnOk.Focus();
-			CSqlServer cSqlServer = new CSqlServer();
-			if (!cSqlServer.SqlOpen())
+			CSqlServer db = new CSqlServer();
+			if (!db.SqlOpen())
 			{
-				MessageBox.Show(cSqlServer.ErrorMessage, Text, MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				MessageBox.Show(db.ErrorMessage, Text, MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			}
 			else
 			{
-				if (!CheckRegistration(ref cSqlServer))
+				if (!CheckRegistration(ref db))
 				{
-					cSqlServer.SqlClose(true);
+					db.SqlClose(true);
 					return;
 				}
 				Cursor = Cursors.WaitCursor;
-				bool flag = ExecuteRegistration(ref cSqlServer);
-				cSqlServer.SqlClose(true);
-				if (flag)
+				bool result = ExecuteRegistration(ref db);
+				db.SqlClose(true);
+				if (result)
 				{
 					_UserCode = txtUserCode.Text;
 					base.DialogResult = DialogResult.OK;
@@ -437,14 +436,14 @@ namespace VR_SecurityUser
 		private void ucSelectList_ShowButtonClick(object sender, EventArgs e)
 		{
 			Cursor = Cursors.WaitCursor;
-			short[] array = new short[ucGroupList.lvSelect.CheckedItems.Count];
+			short[] groupCodes = new short[ucGroupList.lvSelect.CheckedItems.Count];
 			for (int i = 0; i < ucGroupList.lvSelect.CheckedItems.Count; i++)
 			{
-				array[i] = short.Parse(ucGroupList.lvSelect.CheckedItems[i].SubItems[1].Text);
+				groupCodes[i] = short.Parse(ucGroupList.lvSelect.CheckedItems[i].SubItems[1].Text);
 			}
-			using (frmCheckPhoneNum frmCheckPhoneNum = new frmCheckPhoneNum(array))
+			using (frmCheckPhoneNum frmCheck = new frmCheckPhoneNum(groupCodes))
 			{
-				frmCheckPhoneNum.ShowDialog();
+				frmCheck.ShowDialog();
 			}
 			Cursor = Cursors.Default;
 		}
