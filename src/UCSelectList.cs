@@ -329,13 +329,12 @@ namespace VR_SecurityUser
 			this.lvSelect.BeginUpdate();
 			foreach (DataRow dr in dt.Rows)
             {
-                ListViewItem lvItem = new ListViewItem();
                 bool Checked = false;
 
                 // The first column holds only the checkbox. Each DataTable column except
                 // "Selected" becomes a subitem in table order, so the query column order must
                 // match the header order.
-                lvItem = this.lvSelect.Items.Add("");
+                ListViewItem lvItem = this.lvSelect.Items.Add("");
                 for (int i = 0; i < dt.Columns.Count; i++)
                 {
                     if (dt.Columns[i].ColumnName == "Selected")

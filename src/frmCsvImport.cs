@@ -134,10 +134,9 @@ namespace VR_SecurityUser
         /// <param name="line"></param>
         private void AddPreviewList(ArrayList line)
         {
-            ListViewItem lvItem = new ListViewItem();
             // The first field becomes the item text and the rest become subitems. Columns beyond
             // the selected headers are not shown.
-            lvItem = this.lvPreview.Items.Add(line[0] as string);
+            ListViewItem lvItem = this.lvPreview.Items.Add(line[0] as string);
             for (int i = 1; i < line.Count; i++)
             {
                 lvItem.SubItems.Add(line[i] as string);

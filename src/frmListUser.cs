@@ -166,9 +166,7 @@ namespace VR_SecurityUser
         /// <returns>リストビュー配列インデックス</returns>
         private int AddUserListView(CSqlTable_User.st_UserList userRow)
         {
-            ListViewItem item = new ListViewItem();
-
-            item = lvUser.Items.Add(userRow.UserCode);
+            ListViewItem item = lvUser.Items.Add(userRow.UserCode);
             item.SubItems.Add(string.Format("{0}", userRow.LoggerCount));
             item.SubItems.Add(string.Format("{0}", userRow.GroupCount));
 
