@@ -221,12 +221,12 @@ namespace VR_SecurityUser
 			// reset stops the update.
 			if( _Mode == RowEditMode.Update )
 			{
-				int userCode = GetColumnIndex( "UserCode" );
-				int userPass = GetColumnIndex( "Password" );
-				if( userPass >= 0 && userCode >= 0 && _CsvData[userPass].ToString() != "*" )
+				int codeColIdx = GetColumnIndex( "UserCode" );
+				int passColIdx = GetColumnIndex( "Password" );
+				if( passColIdx >= 0 && codeColIdx >= 0 && _CsvData[passColIdx].ToString() != "*" )
 				{
 					CPasswordPolicy policy = new CPasswordPolicy();
-					if( policy.ResetPasswordHistory( _CsvData[userCode].ToString(), (byte[])_CsvData[userPass] )
+					if( policy.ResetPasswordHistory( _CsvData[codeColIdx].ToString(), (byte[])_CsvData[passColIdx] )
 							!= 0 )
 					{
 						msg = "パスワードの変更に失敗しました。";
@@ -342,9 +342,7 @@ namespace VR_SecurityUser
 			}
 			else
 			{
-				DateTime now = DateTime.Now;
-				now = now.Date;
-				passAgeEnd = now.AddDays( passAge );
+				passAgeEnd = DateTime.Now.Date.AddDays( passAge );
 			}
 
 			// PasswordAge has no cell in the row, so the array grows by one to hold it.
@@ -362,7 +360,7 @@ namespace VR_SecurityUser
 			{
 				object val = _CsvData[authColIdx];
 				if( dataCheck.NumberValue( ref val, _Columns[authColIdx].ColumnName,
-						ref _Columns[authColIdx].ColumnNotes, Int16.Parse( "0" ), Int16.Parse( "1" ) ) )
+						ref _Columns[authColIdx].ColumnNotes, 0, 1 ) )
 				{
 					_CsvData[authColIdx] = val;
 					ColInfoToImpInfo( ref impInfo, ref impIdx, authColIdx );
@@ -622,8 +620,8 @@ namespace VR_SecurityUser
 				ref st_ImportInfo[] impInfo, ref int impIdx, ref string msg )
 		{
 			CSqlView_Table.st_TableInfo info = new CSqlView_Table.st_TableInfo();
-			CSqlView_Table csvt = new CSqlView_Table( tableName );
-			if( csvt.GetColumnInfo( columnName, ref info, ref msg ) == false )
+			CSqlView_Table viewTable = new CSqlView_Table( tableName );
+			if( viewTable.GetColumnInfo( columnName, ref info, ref msg ) == false )
 			{
 				return false;
 			}
