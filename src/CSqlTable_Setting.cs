@@ -336,7 +336,7 @@ namespace VR_SecurityUser
                                                                 CSqlServer.t_Security,            // [{1}]t_Security
                                                                 CSqlServer.col_ID,     // [{2}]ID
                                                                 CSqlServer.col_Authentication, // [{3}]Authentication
-                                                                (Int32)0                                    // [{4}]0
+                                                                0                                           // [{4}]0
                                                                 );
 
             //ReadData

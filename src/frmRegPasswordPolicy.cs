@@ -105,17 +105,17 @@ namespace VR_SecurityUser
             // The four settings are collected first and written together inside one transaction,
             // so either all of them change or none do.
             ArrayList al = new ArrayList();
-            dbSetting.SetUpdateParam("Security", "ChangePassword", this.chkChangePassword.Checked, ref al);
-            dbSetting.SetUpdateParam("PasswordPolicy", "ComplexityRequire", this.chkComplexityRequire.Checked, ref al);
-            dbSetting.SetUpdateParam("PasswordPolicy", "MinLength", this.nudMinLength.Value, ref al);
-            dbSetting.SetUpdateParam("PasswordPolicy", "PasswordGeneration", this.nudPasswordGeneration.Value, ref al);
-            CSqlTable_Setting.st_Setting[] top = (CSqlTable_Setting.st_Setting[])al.ToArray(typeof(CSqlTable_Setting.st_Setting));
+            dbSetting.SetUpdateParam(CSqlTable_Setting.CATEGORY_SECURITY, CSqlTable_Setting.KEY_CHANGE_PASSWORD, this.chkChangePassword.Checked, ref al);
+            dbSetting.SetUpdateParam(CSqlTable_Setting.CATEGORY_PASSWORDPOLICY, CSqlTable_Setting.KEY_COMPLEXITY_REQUIRE, this.chkComplexityRequire.Checked, ref al);
+            dbSetting.SetUpdateParam(CSqlTable_Setting.CATEGORY_PASSWORDPOLICY, CSqlTable_Setting.KEY_MIN_LENGTH, this.nudMinLength.Value, ref al);
+            dbSetting.SetUpdateParam(CSqlTable_Setting.CATEGORY_PASSWORDPOLICY, CSqlTable_Setting.KEY_PASSWORD_GENERATION, this.nudPasswordGeneration.Value, ref al);
+            CSqlTable_Setting.st_Setting[] settingList = (CSqlTable_Setting.st_Setting[])al.ToArray(typeof(CSqlTable_Setting.st_Setting));
 
             //DB更新
             bool ret = db.StartTransaction();
             if (ret)
             {
-                ret = dbSetting.UpdateSetting(top);
+                ret = dbSetting.UpdateSetting(settingList);
             }
             if (ret)
             {
