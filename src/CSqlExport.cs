@@ -22,7 +22,7 @@ namespace VR_SecurityUser
         }
         #endregion
 
-        #region ◇GetCounトメソッド◇
+        #region ◇GetCountメソッド◇
         /// <summary>
         /// テーブルのレコード数を取得します。
         /// また、カウント数が返却されます。
@@ -44,7 +44,7 @@ namespace VR_SecurityUser
         }
         #endregion
 
-        #region ◇GetSelectトメソッド◇
+        #region ◇GetSelectメソッド◇
         /// <summary>
         /// テーブルのレコードを取得します。
         /// また、結果が返却されます。
@@ -71,7 +71,7 @@ namespace VR_SecurityUser
         }
         #endregion
 
-        #region ◇AppendWhereSectionトメソッド◇
+        #region ◇AppendWhereSectionメソッド◇
         /// <summary>
         /// テーブルのWHERE句を追加します。
         /// </summary>

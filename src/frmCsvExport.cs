@@ -76,7 +76,7 @@ namespace VR_SecurityUser
             return ret;
         }
 
-        private void frmCsvImport_Load(object sender, EventArgs e)
+        private void frmCsvExport_Load(object sender, EventArgs e)
         {
             this.clbColumns.Items.Clear();
 
@@ -283,7 +283,7 @@ namespace VR_SecurityUser
             this.Controls.Add(this.btnClose);
             this.Name = "frmCsvExport";
             this.Text = "CSVファイル エクスポート";
-            this.Load += new System.EventHandler(this.frmCsvImport_Load);
+            this.Load += new System.EventHandler(this.frmCsvExport_Load);
             this.gbColumns.ResumeLayout(false);
             this.gbColumns.PerformLayout();
             this.ResumeLayout(false);

@@ -319,7 +319,7 @@ namespace VR_SecurityUser
         /// Also handles the reload button's click. Either one rebuilds the columns and rereads the
         /// file.
         /// </summary>
-        private void chkHeaderInput_CheckedChanged(object sender, EventArgs e)
+        private void chkHeaderDisregard_CheckedChanged(object sender, EventArgs e)
         {
             // プレビュー画面リフレッシュ
             this.PreviewMain();
@@ -456,7 +456,7 @@ namespace VR_SecurityUser
             this.chkHeaderDisregard.TabIndex = 0;
             this.chkHeaderDisregard.Text = "先頭行は無視する";
             this.chkHeaderDisregard.UseVisualStyleBackColor = true;
-            this.chkHeaderDisregard.CheckedChanged += new System.EventHandler(this.chkHeaderInput_CheckedChanged);
+            this.chkHeaderDisregard.CheckedChanged += new System.EventHandler(this.chkHeaderDisregard_CheckedChanged);
             // 
             // gbPreview
             // 
@@ -478,7 +478,7 @@ namespace VR_SecurityUser
             this.btnRefresh.TabIndex = 2;
             this.btnRefresh.Text = "再読込";
             this.btnRefresh.UseVisualStyleBackColor = true;
-            this.btnRefresh.Click += new System.EventHandler(this.chkHeaderInput_CheckedChanged);
+            this.btnRefresh.Click += new System.EventHandler(this.chkHeaderDisregard_CheckedChanged);
             // 
             // lvPreview
             // 

@@ -71,8 +71,8 @@ namespace VR_SecurityUser
             txtPassword.Text = Program.Password;
             // The stored credentials are cleared once they are in the text boxes; btnLogin_Click
             // sets them again from the boxes.
-            VR_SecurityUser.Program.UserName = "";
-            VR_SecurityUser.Program.Password = "";
+            Program.UserName = "";
+            Program.Password = "";
 
             //初回起動
             if (txtServerName.Text.Length == 0)
